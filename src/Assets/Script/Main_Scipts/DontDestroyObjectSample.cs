@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyObjectSample : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(this.gameObject);
+    }
+}

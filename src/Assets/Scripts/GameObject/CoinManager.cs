@@ -1,0 +1,81 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class CoinManager : Singleton<CoinManager>
+{
+    [SerializeField] private GameObject GO_CoinBar;
+    [SerializeField] private GameObject prefabCoin;
+
+    public RectTransform tfSpawnCoin, tfTargetCoinFly;
+    public TextMeshProUGUI txtCoin;
+
+    void Start()
+    {
+        UpdateUICoin();
+    }
+
+    public void SpawnCoin(int a)
+    {
+        StartCoroutine(SpawnCoinCoroutine(a));
+    }
+
+    IEnumerator SpawnCoinCoroutine(int a)
+    {
+        if (a <= 0)
+        {
+            a = 0;
+        }
+        else if (a > 10)
+        {
+            a = 10;
+        }
+
+        for (int i = 0; i < a; i++)
+        {
+            ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawnCoin.position, Quaternion.identity)
+                .GetComponent<CoinFly>().Move(tfSpawnCoin.GetComponent<Transform>(), tfTargetCoinFly);
+
+            yield return new WaitForSeconds(.05f);
+        }
+    }
+
+
+    public void SpawnCoin(int a, RectTransform tfSpawn, RectTransform tfTarget)
+    {
+        StartCoroutine(SpawnCoinCoroutine(a, tfSpawn, tfTarget));
+    }
+
+
+    IEnumerator SpawnCoinCoroutine(int a, RectTransform tfSpawn, RectTransform tfTarget)
+    {
+        if (a <= 0)
+        {
+            a = 0;
+        }
+        else if (a > 10)
+        {
+            a = 10;
+        }
+
+        for (int i = 0; i < a; i++)
+        {
+            ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawn.position, Quaternion.identity)
+                .GetComponent<CoinFly>().Move(tfSpawn.GetComponent<Transform>(), tfTarget);
+
+            yield return new WaitForSeconds(.05f);
+        }
+    }
+
+
+    public void ActiveCoinBar(bool active)
+    {
+        GO_CoinBar.gameObject.SetActive(active);
+    }
+
+    public void UpdateUICoin()
+    {
+        txtCoin.text = DataSaveManager.playerSaveData.m_coin.ToString();
+    }
+}

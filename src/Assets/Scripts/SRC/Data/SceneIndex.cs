@@ -1,0 +1,6 @@
+public enum SceneIndexes
+{
+    LOADING,
+    HOME,
+    GAMEPLAY
+}

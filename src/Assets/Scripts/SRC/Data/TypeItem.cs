@@ -1,0 +1,13 @@
+public enum TypeItem
+{
+    COIN = 1,
+    FLASH,
+    ADDTIME,
+    BOOSTER_UPSIZE,
+    BOOSTER_INDICATOR,
+    BOOSTER_MAGNET,
+    BOOSTER_FREEZE,
+    INFINITY_LIFE,
+    GIFT,
+    NONE
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using DG.Tweening;
+using PelreNo;
+
+public class PopupWatchAdsToPassLevel : Popup
+{
+    public TMPro.TextMeshProUGUI txtWatchAds;
+
+    public void UpdateUI() 
+    {
+        this.txtWatchAds.text = DataSaveManager.playerSaveData.m_WatchAdsToPassLevel.ToString() + "/3";
+    }
+
+    public void WatchAds() 
+    {
+        Singleton<SoundManager>.Instance.PlaySoundOneShotButton(SoundType.UI_Tap);
+        Singleton<VibrationManager>.Instance.LightVibration();
+        if (PelreNo.AdsManager.instance.IsRewardVideoCanShow(AdsNetwork.Applovin, AdditionAdsType.General))
+        {
+            PelreNo.AdsManager.instance.ShowAds(AdsNetwork.Applovin, AdsType.RewardVideo, AdditionAdsType.General, () =>
+            {
+                DataSaveManager.playerSaveData.m_WatchAdsToPassLevel += 1;
+                DataSaveManager.SavePlayerData();
+                if (DataSaveManager.playerSaveData.m_WatchAdsToPassLevel >= 3) 
+                {
+                    DataSaveManager.playerSaveData.m_WatchAdsToPassLevel = 0;
+                    DataSaveManager.SavePlayerData();
+                    OnHide();
+                    Singleton<FirebaseEventManager>.Instance.Firebase_LogAdsReward("ToPassLevel_" + DataSaveManager.playerSaveData.m_WatchAdsToPassLevel.ToString());
+                    Singleton<MainCanvas>.Instance.popupWin.gameObject.SetActive(true);
+                    Singleton<MainCanvas>.Instance.popupWin.OpenPopup(0, 0, "00:00");
+                }
+                UpdateUI();
+            });
+        }
+        else
+        {
+            Singleton<MainCanvas>.Instance.popupNoAdsAvailable.gameObject.SetActive(true);
+        }
+    }
+
+    public void Close() 
+    {
+        Singleton<SoundManager>.Instance.PlaySoundOneShotButton(SoundType.UI_Tap);
+        Singleton<VibrationManager>.Instance.LightVibration();
+        OnHide();
+    }
+}

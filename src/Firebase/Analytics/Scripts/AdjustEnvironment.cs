@@ -1,0 +1,6 @@
+namespace com.adjust.sdk {
+    using System;
+
+    [Serializable]
+    public enum AdjustEnvironment { Sandbox, Production };
+}
