@@ -856,6 +856,15 @@ public class HoleControllerOn : NetworkBehaviour
         m_currentExp = expBonus;
     }
 
+    private void OnTriggerEnter(Collider other)
+    {
+        ItemControllerOn item = other.GetComponent<ItemControllerOn>();
+        if (!IsOwner || item == null) return;
+        ServerClaimExp(NetworkObject, item.m_expBonus, m_scale);
+        ServerClaimExp();
+        item.ClaimAndDestroy();
+    }
+
     private void OnCollisionEnter(Collision collision)
     {
         if (collision.transform.GetComponent<HoleControllerOn>())

@@ -1,22 +1,25 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-public enum AdsNetwork 
+namespace PelreNo
 {
-    Admob,
-    Applovin
-}
-public enum AdsType 
-{
-    Banner,
-    Interstitial,
-    Mrec,
-    RewardVideo,
-    OpenAd,
-    CollapBanner,
-}
+    public enum AdsNetwork 
+    {
+        Admob,
+        Applovin
+    }
+    public enum AdsType 
+    {
+        Banner,
+        Interstitial,
+        Mrec,
+        RewardVideo,
+        OpenAd,
+        CollapBanner,
+    }
 
-public enum AdditionAdsType
-{
-    General
+    public enum AdditionAdsType
+    {
+        General
+    }
 }

@@ -188,6 +188,7 @@ public class GameControllerOn : NetworkBehaviour
             if (timeRemaining <= 0)
             {
                 isTimerRunning = false;
+                if (isGameStarted) EndGameAndShowResult();
             }
 
             yield return new WaitForSeconds(1f); // Mỗi giây cập nhật quả thời gian
@@ -224,6 +225,7 @@ public class GameControllerOn : NetworkBehaviour
             return;
         }
         playerScores[playerConn] += scoreDelta;
+        totalItemsEaten++;
         if(currentRoom!=null)
         foreach (var conn in currentRoom.Players)
         {

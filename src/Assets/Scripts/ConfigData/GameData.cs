@@ -62,6 +62,8 @@ public class GameData : Singleton<GameData>
 
     void Start()
     {
+        CheckAndSetRewardNewDay();
+        CheckAndSetQuestActive();
         DataSaveManager.playerSaveData.m_sessionPlay += 1;
         DataSaveManager.SavePlayerData();
         if (DataSaveManager.playerSaveData.m_sessionPlay == 1)

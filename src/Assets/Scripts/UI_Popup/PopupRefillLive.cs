@@ -66,7 +66,7 @@ public class PopupRefillLive : Popup
             {
                 Singleton<MainCanvas>.Instance.popupNoAdsAvailable.gameObject.SetActive(true);
             }
-            else if (GameManager.Instance.IsSceneLoaded("Home"))
+            else if (GameManager.Instance.IsSceneLoaded("HomeOnline"))
             {
                 Singleton<HomeManager>.Instance.popupNoAdsAvailable.gameObject.SetActive(true);
             }
@@ -76,7 +76,7 @@ public class PopupRefillLive : Popup
     {
         DataSaveManager.playerSaveData.m_life += 5;
         DataSaveManager.SavePlayerData();
-        if (GameManager.Instance.IsSceneLoaded("Home"))
+        if (GameManager.Instance.IsSceneLoaded("HomeOnline"))
         {
             Singleton<HomeManager>.Instance.homeContent.UpdateUILife();
         }

@@ -96,7 +96,7 @@ public class PopupSetting : Popup
     {
         Singleton<SoundManager>.Instance.PlaySoundOneShotButton(SoundType.UI_Tap);
         Singleton<VibrationManager>.Instance.LightVibration();
-        if (GameManager.Instance.IsSceneLoaded("GamePlay"))
+        if (GameManager.Instance.IsSceneLoaded("GamePlay_Bot"))
         {
             Singleton<GameController>.Instance.OnResume();
             Singleton<GameController>.Instance.ReturnTimeToBooster(Time.time - m_timeStart);

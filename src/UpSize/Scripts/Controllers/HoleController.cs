@@ -447,6 +447,20 @@ public class HoleController : MonoBehaviour
         CheckSize();
     }
 
+    private void OnTriggerEnter(Collider other)
+    {
+        ItemController item = other.GetComponent<ItemController>();
+        if (item == null || !Singleton<GameController>.Instance.isPlaying) return;
+        m_currentExp += item.m_expBonus;
+        ClaimExp();
+        if (item.m_index != -1)
+        {
+            int index = item.m_index;
+            Singleton<MainCanvas>.Instance.popupGameplay.itemTargets[index].ClaimItem(item.transform, () => Singleton<MainCanvas>.Instance.popupGameplay.CheckClaim(index));
+        }
+        item.ClaimAndDestroy();
+    }
+
     public void AddTime()
     {
         Singleton<GameController>.Instance.AddTime(15);

@@ -44,6 +44,7 @@ public class PopupWin : Popup
         {
             anim.gameObject.SetActive(true);
             anim.Play("AnimPurrfect");
+            StartCoroutine(ActiveStar(GetStarClaim(score, maxScore)));
 
             DOVirtual.DelayedCall(0.5f, () =>
             {

@@ -193,6 +193,7 @@ public class GameController : Singleton<GameController>
                 Singleton<SoundManager>.Instance.PlaySoundOneShot(SoundType.LetGo);
                 SetDateTimeStart();
                 Singleton<MainCanvas>.Instance.popupGameplay.SetActiveBtnSetting(true);
+                Singleton<MainCanvas>.Instance.popupGameplay.CheckToShowTutorials();
             });
         });
     }
@@ -256,6 +257,15 @@ public class GameController : Singleton<GameController>
         if (isPlaying)
         {
             isPlaying = false;
+            Singleton<GameData>.Instance.isWin = true;
+            Singleton<GameData>.Instance.m_coinBonusLevel = Singleton<GameData>.Instance.cSVLevelData[Singleton<GameData>.Instance.m_currentLevel].Coin;
+            Singleton<GameData>.Instance.m_currentLevel++;
+            Singleton<GameData>.Instance.m_levelPass++;
+            DataSaveManager.playerSaveData.m_level++;
+            DataSaveManager.playerSaveData.m_levelPiggyPack++;
+            DataSaveManager.dailyRewardSaveData.Today_Win++;
+            DataSaveManager.SavePlayerData();
+            DataSaveManager.SaveDailyRewardData();
             holeController.EndGame();
             DOVirtual.DelayedCall(1.5f, () =>
             {
@@ -271,6 +281,11 @@ public class GameController : Singleton<GameController>
         if (isPlaying)
         {
             isPlaying = isCountingTime = false;
+            if (!DataSaveManager.playerSaveData.isInfinityLife && --DataSaveManager.playerSaveData.m_life == 4)
+            {
+                DataSaveManager.playerSaveData.m_dateTimebonusLife = DateTime.Now.ToString();
+            }
+            DataSaveManager.SavePlayerData();
             Singleton<MainCanvas>.Instance.popupLose.gameObject.SetActive(true);
             Singleton<MainCanvas>.Instance.popupLose.OpenPopup(currentScore != botScore);
         }
