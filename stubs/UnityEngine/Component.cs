@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour: the component model, coroutines and Invoke.
+// Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour: the component model and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,7 +40,7 @@ namespace UnityEngine
                 if (IsAlive && go != null && go.IsAlive) Engine.ReconcileBehaviour(this);
             }
         }
-        public bool isActiveAndEnabled => live;
+        public bool isActiveAndEnabled => IsAlive && enabledFlag && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -66,7 +66,6 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray()) if (c.root == routine) c.Stop();
         }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
-
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's math types: Vector2, Vector3, Vector2Int, Quaternion, Mathf, Color, Color32, Rect, Bounds, LayerMask.
+// Stand-in for UnityEngine's math types: Vector2, Vector3, Quaternion, Mathf, Color, Color32, Rect, Bounds, LayerMask.
 using System;
 using System.Collections.Generic;
 

@@ -11,15 +11,13 @@ namespace UnityEngine
 
     public static class Debug
     {
-        // Every message also goes to this event (tests and the host may watch it).
-        public static event Action<LogType, string> MessageLogged;
         public static bool isDebugBuild => true;
         static void Write(LogType t, object message, Object context = null)
         {
             string s = message?.ToString() ?? "Null";
             string prefix = t == LogType.Log ? "" : t == LogType.Warning ? "Warning: " : t == LogType.Exception ? "Exception: " : "Error: ";
             Console.Out.WriteLine(prefix + s);
-            MessageLogged?.Invoke(t, s);
+            Application.RaiseLog(s, t);
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
@@ -57,6 +55,9 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(string s, LogType t) => logMessageReceived?.Invoke(s, "", t);
         public static readonly List<string> OpenedURLs = new List<string>();
         public static bool QuitRequested { get; private set; }
         public static event Action quitting;

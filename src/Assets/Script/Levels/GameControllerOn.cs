@@ -273,6 +273,7 @@ public class GameControllerOn : NetworkBehaviour
     private void UpdateScoreUI(NetworkConnection conn, int yourScore, int enemyScore, int newTotalItemEaten)
     {
         totalItemsEaten = newTotalItemEaten;
+        if (conn != NetworkManager.ClientManager.Connection) return;
         if (uiRender == null)
         {
             uiRender = FindFirstObjectByType<UIRender>();

@@ -70,7 +70,7 @@ public class PlayerNetwork : NetworkBehaviour
     [TargetRpc]
     public void TargetReloadUILobby(NetworkConnection conn)
     {
-       if (home != null)
+       if (IsOwner && home != null)
         {
             home.LoadLobbyScene();
         }
@@ -113,7 +113,7 @@ public class PlayerNetwork : NetworkBehaviour
     [TargetRpc]
     public void TargetSetActiveCanvas(NetworkConnection conn, bool active)
     {
-        if (home)
+        if (IsOwner && home)
         {
             if (active)
             {

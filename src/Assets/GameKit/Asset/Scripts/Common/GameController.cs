@@ -287,7 +287,7 @@ public class GameController : Singleton<GameController>
             }
             DataSaveManager.SavePlayerData();
             Singleton<MainCanvas>.Instance.popupLose.gameObject.SetActive(true);
-            Singleton<MainCanvas>.Instance.popupLose.OpenPopup(currentScore != botScore);
+            Singleton<MainCanvas>.Instance.popupLose.OpenPopup(currentScore == botScore);
         }
     }
 
