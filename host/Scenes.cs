@@ -302,7 +302,7 @@ public static class Scenes
         var gcRoot = Root("GameController");
         var gc = Wire.Add<GameController>(gcRoot); Wire.Share(gc);
         gc.holeController = player.GetComponent<HoleController>();
-        if (bot) gc.botController = Hole("Bot", new Vector3(3, 0, 3), true).GetComponent<HoleController>();
+        if (bot) gc.botController = Hole("Bot", new Vector3(3, 0, -3), true).GetComponent<HoleController>();
 
         var canvas = Canvas();
         var mc = Wire.Add<MainCanvas>(canvas); Wire.Share(mc);

@@ -15,7 +15,6 @@ public class SoundManager : Singleton<SoundManager>
     public override void Awake()
     {
         base.Awake();
-        DataSaveManager.configSetting.isVibrate = true;
     }
 
     public AudioClip GetAudioClip(SoundType soundType)

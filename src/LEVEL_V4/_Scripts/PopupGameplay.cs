@@ -251,6 +251,8 @@ public class PopupGameplay : MonoBehaviour
     {
         DataSaveManager.playerSaveData.m_booster_Indicator--;
         DataSaveManager.SavePlayerData();
+        DataSaveManager.dailyRewardSaveData.Today_UseBooster_Indicator++;
+        DataSaveManager.SaveDailyRewardData();
         ListProgressBooster[1].gameObject.SetActive(true);
         Singleton<GameController>.Instance.holeController.Booster_Indicator();
         offScreenIndicator.isAvailable = true;
@@ -260,10 +262,6 @@ public class PopupGameplay : MonoBehaviour
     }
     public void UpdateAmountBooster()
     {
-        DataSaveManager.playerSaveData.m_booster_Indicator = 99;
-        DataSaveManager.playerSaveData.m_booster_Magnet = 99;
-        DataSaveManager.playerSaveData.m_booster_UpSize = 99;
-        DataSaveManager.playerSaveData.m_booster_Freeze = 99;
         txtAmountIndicator.text = DataSaveManager.playerSaveData.m_booster_Indicator.ToString();
         txtAmountMagnet.text = DataSaveManager.playerSaveData.m_booster_Magnet.ToString();
         txtAmountUpsize.text = DataSaveManager.playerSaveData.m_booster_UpSize.ToString();

@@ -456,7 +456,7 @@ public class HoleController : MonoBehaviour
         if (item.m_index != -1)
         {
             int index = item.m_index;
-            Singleton<MainCanvas>.Instance.popupGameplay.itemTargets[index].ClaimItem(item.transform, () => Singleton<MainCanvas>.Instance.popupGameplay.CheckClaim(index));
+            Singleton<MainCanvas>.Instance.popupGameplay.itemTargets[index].ClaimItem(item.transform, () => { if (!isBot) Singleton<MainCanvas>.Instance.popupGameplay.CheckClaim(index); });
         }
         item.ClaimAndDestroy();
     }

@@ -161,9 +161,9 @@ public class HomeOnMn : MonoBehaviour
             PlayerNetwork player = InstanceFinder.ClientManager.Connection.FirstObject.GetComponent<PlayerNetwork>();
             if (player != null)
             {
+                SetNotifyText($"Creating room '{name}'...");
                 // Gửi lệnh tạo phòng từ client dưới dạng ServerRPC
                 player.SetRoomIdServerRpc(name);
-                SetNotifyText($"Creating room '{name}'...");
             }
         }
         else
@@ -182,9 +182,9 @@ public class HomeOnMn : MonoBehaviour
             PlayerNetwork player = InstanceFinder.ClientManager.Connection.FirstObject.GetComponent<PlayerNetwork>();
             if (player != null)
             {
+                SetNotifyText($"Joining room '{name}'...");
                 // Gửi lệnh tham gia phòng từ client dưới dạng ServerRPC
                 player.JoinRoomServerRpc(name);
-                SetNotifyText($"Joining room '{name}'...");
             }
         }
         else

@@ -109,7 +109,7 @@ public class OffScreenIndicator : MonoBehaviour
 
     void UpdateIndicator(int index)
     {
-        if (ListIndicator[index].target == null || !ListIndicator[index].gameObject.activeSelf)
+        if (ListIndicator[index].target == null || !ListIndicator[index].target.gameObject.activeSelf)
         {
             ObjectPoolingManager.Instance.DespawnPool(ListIndicator[index].gameObject);
             ListIndicator.RemoveAt(index);

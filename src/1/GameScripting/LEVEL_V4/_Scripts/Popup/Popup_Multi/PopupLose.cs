@@ -52,7 +52,7 @@ public class PopupLose : Popup
         {
             Singleton<SoundManager>.Instance.StopMusic();
             Singleton<SoundManager>.Instance.PlayBackgroundMusic(SoundType.BGM_Home);
-            StartCoroutine(Singleton<CanvasLoading>.Instance.OpenLoadingHome(() =>
+            Singleton<CanvasLoading>.Instance.StartCoroutine(Singleton<CanvasLoading>.Instance.OpenLoadingHome(() =>
             {
                 GameManager.Instance.LoadScene("HomeOnline");
             }));
