@@ -125,6 +125,7 @@ public static class Scenes
         var tutorials = new[] { ("UpSize", 2), ("Magnet", 4), ("Bomb", 6), ("Indicator", 8), ("Freeze", 10) };
         foreach (var (n, lv) in tutorials) data.SO_Tutorial.itemBonusDatas.Add(new ItemTutorial { m_Name = n, m_levelShow = lv, sprItem = Wire.NewSprite(n) });
 
+        Wire.Hooks[typeof(SoundManager)] = c => ((SoundManager)c).musicSource.loop = true;
         Wire.Make<SoundManager>("SoundManager", root.transform);
         Wire.Make<VibrationManager>("VibrationManager", root.transform);
         Wire.Make<LoadResourceController>("LoadResourceController", root.transform);
@@ -299,6 +300,7 @@ public static class Scenes
         Camera3D();
         var player = Hole("Hole", new Vector3(0, 0, -1), false);
         Wire.Share(player.GetComponent<HoleController>());
+        Wire.Hooks[typeof(CameraController)] = c => ((CameraController)c).GetVirtualCam().Follow = player.transform;
         var gcRoot = Root("GameController");
         var gc = Wire.Add<GameController>(gcRoot); Wire.Share(gc);
         gc.holeController = player.GetComponent<HoleController>();

@@ -84,7 +84,8 @@ public class LevelTests : GameTest
         Run("tap PopupStartLevel.ChooseBooster_1", "tap PopupStartLevel.ChooseBooster_2", "tap PopupStartLevel.Play", "wait 6");
         Assert.Equal((4, 4), (Player.m_flash, Player.m_addtime));
         Assert.True(Game.holeController.isFlash);
-        Assert.Contains(GameHost.Active(typeof(ItemController)), i => ((ItemController)i).type == "AddTime" && i.transform.position.y > 1);
+        Assert.Contains(GameHost.Active(typeof(ItemController)), i => ((ItemController)i).type == "AddTime" && i.transform.position.y == 0
+            && Vector3.Distance(i.transform.position, Game.holeController.transform.position) < 1.5f);
     }
 
     [Fact]

@@ -128,17 +128,21 @@ namespace UnityEngine
             velocity += mode switch { ForceMode.Force => f / m * Time.fixedDeltaTime, ForceMode.Acceleration => f * Time.fixedDeltaTime, ForceMode.Impulse => f / m, _ => f };
         }
 
-        // One fixed step: pending moves apply; a dynamic body drifts by its velocity (no gravity: nothing to land on).
+        // One fixed step: pending moves apply; a dynamic body moves by its velocity, and falls under gravity
+        // onto the ground, the plane y = 0 (the stand-in has no other surfaces to land on).
         internal void Step(float dt)
         {
             if (moveTo.HasValue) { transform.position = moveTo.Value; moveTo = null; }
             if (turnTo.HasValue) { transform.rotation = turnTo.Value; turnTo = null; }
-            if (isKinematic || velocity == Vector3.zero) return;
+            if (isKinematic) return;
+            if (useGravity && transform.position.y > 0) velocity += Physics.gravity * dt;
+            if (velocity == Vector3.zero) return;
             var v = velocity;
             if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
             transform.position += v * dt;
+            if (useGravity && transform.position.y < 0) { transform.position = new Vector3(transform.position.x, 0, transform.position.z); velocity = new Vector3(velocity.x, 0, velocity.z); }
             if (drag > 0) velocity *= Math.Max(0f, 1f - drag * dt);
         }
     }
