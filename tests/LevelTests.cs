@@ -58,6 +58,7 @@ public class LevelTests : GameTest
         Assert.Contains("[PopupWin]", Screen);
         Assert.Contains("PopupWin/txtCoin = 20", Screen);
         Assert.Equal(1, Player.m_starClaim);
+        Assert.Contains(GameHost.Active(typeof(Animator)), a => ((Animator)a).CurrentState == "AnimPurrfect");
 
         Run("tap PopupWin.Continue", "wait 3");
         Assert.Contains("txtLevel = Level 2", Screen);

@@ -1,5 +1,5 @@
 // Stand-in for Firebase Analytics and the Adjust SDK: each event and ad revenue they are given is kept, in order,
-// in FirebaseAnalytics.LoggedEvents, FirebaseAnalytics.UserProperties and Adjust.TrackedAdRevenues, for tests.
+// in FirebaseAnalytics.LoggedEvents and Adjust.TrackedAdRevenues, for tests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,6 @@ namespace Firebase.Analytics
         public Parameter(string parameterName, string parameterValue) { Name = parameterName; Value = parameterValue; }
         public Parameter(string parameterName, long parameterValue) { Name = parameterName; Value = parameterValue; }
         public Parameter(string parameterName, double parameterValue) { Name = parameterName; Value = parameterValue; }
-        public override string ToString() => $"{Name}={Value}";
     }
 
     public class LoggedEvent
@@ -33,33 +32,20 @@ namespace Firebase.Analytics
         public const string ParameterAdFormat = "ad_format";
         public const string ParameterValue = "value";
         public const string ParameterCurrency = "currency";
-        public const string ParameterLevel = "level";
 
         public static readonly List<LoggedEvent> LoggedEvents = new List<LoggedEvent>();
-        public static readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
-        public static string UserId { get; private set; }
-        public static bool CollectionEnabled { get; private set; } = true;
 
-        static FirebaseAnalytics() { LibraryFrames.OnReset(() => { LoggedEvents.Clear(); UserProperties.Clear(); UserId = null; CollectionEnabled = true; }); }
+        static FirebaseAnalytics() { LibraryFrames.OnReset(() => { LoggedEvents.Clear(); }); }
 
         public static void LogEvent(string name) => LogEvent(name, new Parameter[0]);
-        public static void LogEvent(string name, string parameterName, string parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, long parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, int parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, double parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
 
         public static void LogEvent(string name, params Parameter[] parameters)
         {
-            if (!CollectionEnabled) return;
             if (string.IsNullOrEmpty(name)) { Debug.LogError("Analytics event name must not be empty."); return; }
             var e = new LoggedEvent { Name = name };
             foreach (var p in parameters ?? new Parameter[0]) if (p != null) e.Parameters[p.Name] = p.Value;
             LoggedEvents.Add(e);
         }
-
-        public static void SetUserProperty(string name, string property) { if (property == null) UserProperties.Remove(name); else UserProperties[name] = property; }
-        public static void SetUserId(string userId) => UserId = userId;
-        public static void SetAnalyticsCollectionEnabled(bool enabled) => CollectionEnabled = enabled;
     }
 }
 
@@ -68,7 +54,6 @@ namespace com.adjust.sdk
     public class AdjustConfig
     {
         public const string AdjustAdRevenueSourceAppLovinMAX = "applovin_max_sdk";
-        public const string AdjustAdRevenueSourceAdMob = "admob_sdk";
     }
 
     public class AdjustAdRevenue

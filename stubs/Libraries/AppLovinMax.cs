@@ -8,13 +8,12 @@ using UnityEngine;
 
 public class MaxSdkBase
 {
-    public enum BannerPosition { TopLeft, TopCenter, TopRight, Centered, CenterLeft, CenterRight, BottomLeft, BottomCenter, BottomRight }
-    public enum AdViewPosition { TopLeft, TopCenter, TopRight, Centered, CenterLeft, CenterRight, BottomLeft, BottomCenter, BottomRight }
-    public enum ErrorCode { Unspecified = -1, NoFill = 204, AdLoadFailed = -5001, NetworkError = -1000, NoNetwork = -1009, DontKeepActivitiesEnabled = -5602, FullscreenAdAlreadyShowing = -23, FullscreenAdNotReady = -24 }
+    public enum BannerPosition { BottomCenter }
+    public enum AdViewPosition { BottomCenter }
+    public enum ErrorCode { Unspecified = -1, FullscreenAdAlreadyShowing = -23, FullscreenAdNotReady = -24 }
 
     public class SdkConfiguration
     {
-        public bool IsSuccessfullyInitialized;
         public string CountryCode;
     }
 
@@ -23,27 +22,16 @@ public class MaxSdkBase
         public string AdUnitIdentifier { get; internal set; }
         public string AdFormat { get; internal set; }
         public string NetworkName { get; internal set; }
-        public string NetworkPlacement { get; internal set; }
         public string Placement { get; internal set; }
-        public string CreativeIdentifier { get; internal set; }
         public double Revenue { get; internal set; }
-        public string RevenuePrecision { get; internal set; }
-        public override string ToString() => $"[AdInfo adUnitIdentifier: {AdUnitIdentifier}, adFormat: {AdFormat}, networkName: {NetworkName}, revenue: {Revenue}]";
     }
 
     public class ErrorInfo
     {
         public ErrorCode Code { get; internal set; }
-        public string Message { get; internal set; }
-        public override string ToString() => $"[ErrorInfo code: {Code}, message: {Message}]";
     }
 
-    public struct Reward
-    {
-        public string Label;
-        public int Amount;
-        public bool IsValid() => !string.IsNullOrEmpty(Label) && Amount > 0;
-    }
+    public struct Reward { }
 }
 
 public class MaxSdkUnityEditor : MaxSdkBase
@@ -51,7 +39,6 @@ public class MaxSdkUnityEditor : MaxSdkBase
     // Revenue that each impression pays in the editor (USD).
     public static double ImpressionRevenue = 0.001;
     public static readonly List<AdInfo> ShownAds = new List<AdInfo>();
-    public static string SdkKey { get; private set; }
     public static bool IsInitialized { get; private set; }
     static readonly HashSet<string> ready = new HashSet<string>(), showingViews = new HashSet<string>();
     static readonly Dictionary<string, string> viewFormats = new Dictionary<string, string>();
@@ -62,13 +49,13 @@ public class MaxSdkUnityEditor : MaxSdkBase
         LibraryFrames.OnReset(() =>
         {
             ShownAds.Clear(); ready.Clear(); showingViews.Clear(); viewFormats.Clear();
-            IsInitialized = false; fullscreenShowing = false; SdkKey = null;
+            IsInitialized = false; fullscreenShowing = false;
         });
     }
 
-    public static void SetSdkKey(string sdkKey) => SdkKey = sdkKey;
+    public static void SetSdkKey(string sdkKey) { }
 
-    public static void InitializeSdk(string[] adUnitIdentifiers = null)
+    public static void InitializeSdk()
     {
         LibraryFrames.Call(1, () =>
         {
@@ -77,13 +64,11 @@ public class MaxSdkUnityEditor : MaxSdkBase
         });
     }
 
-    public static bool IsInitializedSdk() => IsInitialized;
-    public static SdkConfiguration GetSdkConfiguration() => new SdkConfiguration { IsSuccessfullyInitialized = IsInitialized, CountryCode = "US" };
+    public static SdkConfiguration GetSdkConfiguration() => new SdkConfiguration { CountryCode = "US" };
 
     static AdInfo Info(string id, string format) => new AdInfo
     {
-        AdUnitIdentifier = id, AdFormat = format, NetworkName = "AppLovin", NetworkPlacement = id, Placement = "",
-        CreativeIdentifier = "editor", Revenue = ImpressionRevenue, RevenuePrecision = "exact"
+        AdUnitIdentifier = id, AdFormat = format, NetworkName = "AppLovin", Placement = "", Revenue = ImpressionRevenue
     };
 
     static void Load(string id, string format, MaxSdkCallbacks.FullscreenEvents events)
@@ -92,7 +77,7 @@ public class MaxSdkUnityEditor : MaxSdkBase
         {
             if (!IsInitialized)
             {
-                events.OnAdLoadFailedEvent?.Invoke(id, new ErrorInfo { Code = ErrorCode.Unspecified, Message = "The SDK is not initialized." });
+                events.OnAdLoadFailedEvent?.Invoke(id, new ErrorInfo { Code = ErrorCode.Unspecified });
                 return;
             }
             ready.Add(format + id);
@@ -106,7 +91,7 @@ public class MaxSdkUnityEditor : MaxSdkBase
         if (fullscreenShowing || !ready.Remove(format + id))
         {
             var code = fullscreenShowing ? ErrorCode.FullscreenAdAlreadyShowing : ErrorCode.FullscreenAdNotReady;
-            LibraryFrames.Call(1, () => events.OnAdDisplayFailedEvent?.Invoke(id, new ErrorInfo { Code = code, Message = "The ad is not ready." }, info));
+            LibraryFrames.Call(1, () => events.OnAdDisplayFailedEvent?.Invoke(id, new ErrorInfo { Code = code }, info));
             return;
         }
         fullscreenShowing = true;
@@ -115,7 +100,7 @@ public class MaxSdkUnityEditor : MaxSdkBase
         {
             events.OnAdDisplayedEvent?.Invoke(id, info);
             events.OnAdRevenuePaidEvent?.Invoke(id, info);
-            if (rewards) events.OnAdReceivedRewardEvent?.Invoke(id, new Reward { Label = "coins", Amount = 1 }, info);
+            if (rewards) events.OnAdReceivedRewardEvent?.Invoke(id, new Reward(), info);
             fullscreenShowing = false;
             events.OnAdHiddenEvent?.Invoke(id, info);
         });
@@ -123,13 +108,13 @@ public class MaxSdkUnityEditor : MaxSdkBase
 
     public static void LoadInterstitial(string adUnitIdentifier) => Load(adUnitIdentifier, "INTER", MaxSdkCallbacks.Interstitial);
     public static bool IsInterstitialReady(string adUnitIdentifier) => ready.Contains("INTER" + adUnitIdentifier);
-    public static void ShowInterstitial(string adUnitIdentifier, string placement = null) => Show(adUnitIdentifier, "INTER", MaxSdkCallbacks.Interstitial, false);
+    public static void ShowInterstitial(string adUnitIdentifier) => Show(adUnitIdentifier, "INTER", MaxSdkCallbacks.Interstitial, false);
     public static void LoadRewardedAd(string adUnitIdentifier) => Load(adUnitIdentifier, "REWARDED", MaxSdkCallbacks.Rewarded);
     public static bool IsRewardedAdReady(string adUnitIdentifier) => ready.Contains("REWARDED" + adUnitIdentifier);
-    public static void ShowRewardedAd(string adUnitIdentifier, string placement = null) => Show(adUnitIdentifier, "REWARDED", MaxSdkCallbacks.Rewarded, true);
+    public static void ShowRewardedAd(string adUnitIdentifier) => Show(adUnitIdentifier, "REWARDED", MaxSdkCallbacks.Rewarded, true);
     public static void LoadAppOpenAd(string adUnitIdentifier) => Load(adUnitIdentifier, "APPOPEN", MaxSdkCallbacks.AppOpen);
     public static bool IsAppOpenAdReady(string adUnitIdentifier) => ready.Contains("APPOPEN" + adUnitIdentifier);
-    public static void ShowAppOpenAd(string adUnitIdentifier, string placement = null) => Show(adUnitIdentifier, "APPOPEN", MaxSdkCallbacks.AppOpen, false);
+    public static void ShowAppOpenAd(string adUnitIdentifier) => Show(adUnitIdentifier, "APPOPEN", MaxSdkCallbacks.AppOpen, false);
 
     // Banners and MRECs load when created; each show is an impression that pays.
     static void CreateView(string id, string format, MaxSdkCallbacks.ViewEvents events)
@@ -151,14 +136,10 @@ public class MaxSdkUnityEditor : MaxSdkBase
     public static void SetBannerBackgroundColor(string adUnitIdentifier, Color color) { }
     public static void ShowBanner(string adUnitIdentifier) => ShowView(adUnitIdentifier, MaxSdkCallbacks.Banner);
     public static void HideBanner(string adUnitIdentifier) => showingViews.Remove(adUnitIdentifier);
-    public static bool IsBannerShowing(string adUnitIdentifier) => showingViews.Contains(adUnitIdentifier);
     public static void CreateMRec(string adUnitIdentifier, AdViewPosition mrecPosition) => CreateView(adUnitIdentifier, "MREC", MaxSdkCallbacks.MRec);
     public static void ShowMRec(string adUnitIdentifier) => ShowView(adUnitIdentifier, MaxSdkCallbacks.MRec);
     public static void HideMRec(string adUnitIdentifier) => showingViews.Remove(adUnitIdentifier);
 }
-
-// The SDK's facade: in the editor it is the editor SDK.
-public class MaxSdk : MaxSdkUnityEditor { }
 
 public static class MaxSdkCallbacks
 {
@@ -193,9 +174,9 @@ public static class MaxSdkCallbacks
 public static class MaxSdkUtils
 {
     // The adaptive banner's height in density-independent pixels, for the screen's width.
-    public static float GetAdaptiveBannerHeight(float width = -1f)
+    public static float GetAdaptiveBannerHeight()
     {
-        if (width <= 0f) width = Screen.width / Mathf.Max(1f, Screen.dpi / 160f);
+        float width = Screen.width / Mathf.Max(1f, Screen.dpi / 160f);
         return width >= 728f ? 90f : 50f;
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Easy Save 3 (ES3): one value per key, all keys in one JSON file, SaveFile.es3, under
 // Application.persistentDataPath, written and read through Newtonsoft.Json.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,7 +15,7 @@ public static class ES3
         ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
     });
 
-    static string PathOf(string file = DefaultFile) => Path.Combine(Application.persistentDataPath, file);
+    static string PathOf() => Path.Combine(Application.persistentDataPath, DefaultFile);
 
     static JObject Read()
     {
@@ -42,22 +41,5 @@ public static class ES3
         Write(all);
     }
 
-    // As ES3: a missing key throws.
-    public static T Load<T>(string key)
-    {
-        if (!Read().TryGetValue(key, out var token)) throw new KeyNotFoundException($"Key \"{key}\" was not found in file \"{DefaultFile}\".");
-        return token.ToObject<T>(serializer);
-    }
-
     public static T Load<T>(string key, T defaultValue) => Read().TryGetValue(key, out var token) ? token.ToObject<T>(serializer) : defaultValue;
-    public static bool KeyExists(string key) => Read().ContainsKey(key);
-
-    public static void DeleteKey(string key)
-    {
-        var all = Read();
-        if (all.Remove(key)) Write(all);
-    }
-
-    public static bool FileExists(string filePath = DefaultFile) => File.Exists(PathOf(filePath));
-    public static void DeleteFile(string filePath = DefaultFile) { if (File.Exists(PathOf(filePath))) File.Delete(PathOf(filePath)); }
 }

@@ -21,13 +21,7 @@ namespace FishNet
     public static class InstanceFinder
     {
         public static NetworkManager NetworkManager => NetworkManager.Main;
-        public static ServerManager ServerManager { get { var n = NetworkManager.Main; return n == null ? null : n.ServerManager; } }
         public static ClientManager ClientManager { get { var n = NetworkManager.Main; return n == null ? null : n.ClientManager; } }
-        public static TransportManager TransportManager { get { var n = NetworkManager.Main; return n == null ? null : n.TransportManager; } }
-        public static SceneManager SceneManager { get { var n = NetworkManager.Main; return n == null ? null : n.SceneManager; } }
-        public static bool IsServerStarted => ServerManager != null && ServerManager.Started;
-        public static bool IsClientStarted => ClientManager != null && ClientManager.Started;
-        public static bool IsHostStarted => IsServerStarted && IsClientStarted;
     }
 }
 
@@ -41,9 +35,6 @@ namespace FishNet.Managing
         public ClientManager ClientManager { get; }
         public TransportManager TransportManager { get; }
         public SceneManager SceneManager { get; }
-        public bool IsServerStarted => ServerManager.Started;
-        public bool IsClientStarted => ClientManager.Started;
-        public bool IsHostStarted => IsServerStarted && IsClientStarted;
 
         internal static readonly List<NetworkManager> Instances = new List<NetworkManager>();
         static NetworkManager() { LibraryFrames.OnReset(() => { Instances.Clear(); ServerManager.Listening.Clear(); }); }
@@ -93,14 +84,10 @@ namespace FishNet.Managing
         public bool Started { get; private set; }
         public Dictionary<int, NetworkConnection> Clients { get; } = new Dictionary<int, NetworkConnection>();
         public Dictionary<int, NetworkObject> Spawned { get; } = new Dictionary<int, NetworkObject>();
-        public event Action<ServerConnectionStateArgs> OnServerConnectionState;
-        public event Action<NetworkConnection, RemoteConnectionStateArgs> OnRemoteConnectionState;
         string boundTo;
         int nextClientId, nextObjectId;
 
         internal ServerManager(NetworkManager manager) { NetworkManager = manager; }
-
-        public bool StartConnection() => StartConnection(NetworkManager.TransportManager.Transport.GetPort());
 
         // Listens on the transport's bind address (127.0.0.1) and this port.
         public bool StartConnection(ushort port)
@@ -114,24 +101,20 @@ namespace FishNet.Managing
                 Debug.LogError($"Server failed to start: {key} is in use.");
                 return false;
             }
-            OnServerConnectionState?.Invoke(new ServerConnectionStateArgs(LocalConnectionState.Starting));
             Listening[key] = this;
             boundTo = key;
             Started = true;
             Debug.Log($"Server listening on {key}.");
-            OnServerConnectionState?.Invoke(new ServerConnectionStateArgs(LocalConnectionState.Started));
             return true;
         }
 
         public bool StopConnection(bool sendDisconnectMessages)
         {
             if (!Started) return false;
-            OnServerConnectionState?.Invoke(new ServerConnectionStateArgs(LocalConnectionState.Stopping));
             foreach (var conn in Clients.Values.ToList()) conn.Disconnect(true);
             foreach (var nob in Spawned.Values.ToList()) Forget(nob, true);
             Listening.Remove(boundTo);
             Started = false;
-            OnServerConnectionState?.Invoke(new ServerConnectionStateArgs(LocalConnectionState.Stopped));
             return true;
         }
 
@@ -141,7 +124,6 @@ namespace FishNet.Managing
             var conn = new NetworkConnection(this, nextClientId++, local);
             Clients[conn.ClientId] = conn;
             if (local != null) local.Connection = conn;
-            OnRemoteConnectionState?.Invoke(conn, new RemoteConnectionStateArgs(RemoteConnectionState.Started, conn.ClientId));
             var prefab = NetworkManager.PlayerPrefab;
             if (prefab != null)
             {
@@ -155,7 +137,6 @@ namespace FishNet.Managing
         internal void Drop(NetworkConnection conn)
         {
             if (!Clients.Remove(conn.ClientId)) return;
-            OnRemoteConnectionState?.Invoke(conn, new RemoteConnectionStateArgs(RemoteConnectionState.Stopped, conn.ClientId));
             conn.IsActive = false;
             foreach (var nob in conn.Objects.ToList()) nob.Despawn();
             NetworkManager.SceneManager.Leave(conn);
@@ -176,14 +157,12 @@ namespace FishNet.Managing
             var all = nob.GetComponentsInChildren<NetworkObject>(true);
             foreach (var n in all) Register(n, ownerConnection, false);
             if (!nob.gameObject.activeSelf) nob.gameObject.SetActive(true);
-            foreach (var n in all) n.Started();
         }
 
         internal void SpawnSceneObject(NetworkObject nob)
         {
             if (!Started || nob.IsSpawned) return;
             Register(nob, null, true);
-            nob.Started();
         }
 
         void Register(NetworkObject n, NetworkConnection owner, bool sceneObject)
@@ -194,9 +173,6 @@ namespace FishNet.Managing
             Spawned[n.Id] = n;
             n.SetOwner(owner);
         }
-
-        public void Despawn(GameObject go) { if (go != null) Despawn(go.GetComponent<NetworkObject>()); }
-        public void Despawn(NetworkObject nob) { if (nob != null) nob.Despawn(); }
 
         // Forgets a spawned object: stop callbacks, off its owner; destroys it (a scene object is disabled) when asked.
         internal void Forget(NetworkObject nob, bool destroy)
@@ -215,19 +191,11 @@ namespace FishNet.Managing
     {
         public NetworkManager NetworkManager { get; }
         public NetworkConnection Connection { get; internal set; }
-        public bool Started => state == LocalConnectionState.Started;
         public event Action<ClientConnectionStateArgs> OnClientConnectionState;
         LocalConnectionState state = LocalConnectionState.Stopped;
         int attempt;
 
         internal ClientManager(NetworkManager manager) { NetworkManager = manager; Connection = new NetworkConnection(null, -1, null); }
-
-        public bool StartConnection(string address, ushort port)
-        {
-            NetworkManager.TransportManager.Transport.SetClientAddress(address);
-            NetworkManager.TransportManager.Transport.SetPort(port);
-            return StartConnection();
-        }
 
         // Connects to the server that listens at the transport's client address and port, reporting
         // Starting on the next frame, then Started (or Stopped where nothing listens) on the one after.
@@ -299,29 +267,11 @@ namespace FishNet.Managing
 namespace FishNet.Transporting
 {
     public enum LocalConnectionState { Stopped, Starting, Started, Stopping }
-    public enum RemoteConnectionState { Stopped, Started }
-    public enum Channel : byte { Reliable = 0, Unreliable = 1 }
 
     public struct ClientConnectionStateArgs
     {
         public LocalConnectionState ConnectionState;
-        public int TransportIndex;
-        public ClientConnectionStateArgs(LocalConnectionState state, int transportIndex = 0) { ConnectionState = state; TransportIndex = transportIndex; }
-    }
-
-    public struct ServerConnectionStateArgs
-    {
-        public LocalConnectionState ConnectionState;
-        public int TransportIndex;
-        public ServerConnectionStateArgs(LocalConnectionState state, int transportIndex = 0) { ConnectionState = state; TransportIndex = transportIndex; }
-    }
-
-    public struct RemoteConnectionStateArgs
-    {
-        public RemoteConnectionState ConnectionState;
-        public int ConnectionId;
-        public int TransportIndex;
-        public RemoteConnectionStateArgs(RemoteConnectionState state, int connectionId, int transportIndex = 0) { ConnectionState = state; ConnectionId = connectionId; TransportIndex = transportIndex; }
+        public ClientConnectionStateArgs(LocalConnectionState state) { ConnectionState = state; }
     }
 
     // The transport's settings (Tugboat's): where the client connects, where the server binds, the port.
@@ -331,7 +281,6 @@ namespace FishNet.Transporting
         ushort port = 7770;
         public void SetClientAddress(string address) => clientAddress = address;
         public string GetClientAddress() => clientAddress;
-        public void SetServerBindAddress(string address) => bindAddress = address;
         public string GetServerBindAddress() => bindAddress;
         public void SetPort(ushort value) => port = value;
         public ushort GetPort() => port;
@@ -356,10 +305,8 @@ namespace FishNet.Connection
         public bool IsActive { get; internal set; }
         public bool IsValid => ClientId >= 0;
         public bool IsLocalClient => IsActive && Local != null && Local.Connection == this;
-        public bool IsHost => IsLocalClient && Server.Started;
         public NetworkObject FirstObject { get; internal set; }
         public HashSet<NetworkObject> Objects { get; } = new HashSet<NetworkObject>();
-        public NetworkManager NetworkManager => Server?.NetworkManager;
 
         internal NetworkConnection(ServerManager server, int clientId, ClientManager local)
         {
@@ -375,13 +322,10 @@ namespace FishNet.Connection
 
 namespace FishNet.Object
 {
-    [AttributeUsage(AttributeTargets.Method)] public class ServerRpcAttribute : Attribute { public bool RequireOwnership = true; public bool RunLocally; public int DataLength = -1; }
-    [AttributeUsage(AttributeTargets.Method)] public class ObserversRpcAttribute : Attribute { public bool BufferLast; public bool ExcludeOwner; public bool ExcludeServer; public bool RunLocally; public int DataLength = -1; }
-    [AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { public bool ExcludeServer; public bool ValidateTarget = true; public bool RunLocally; public int DataLength = -1; }
+    [AttributeUsage(AttributeTargets.Method)] public class ServerRpcAttribute : Attribute { public bool RequireOwnership = true; }
+    [AttributeUsage(AttributeTargets.Method)] public class ObserversRpcAttribute : Attribute { public bool BufferLast; }
+    [AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ClientAttribute : Attribute { public bool RequireOwnership; }
-
-    public enum DespawnType : byte { Destroy = 0, Pool = 1 }
 
     public class NetworkObject : MonoBehaviour
     {
@@ -390,13 +334,9 @@ namespace FishNet.Object
         [NonSerialized] internal bool IsSceneObject;
         [NonSerialized] internal int Id = -1;
 
-        public int ObjectId => IsSpawned ? Id : -1;
         public bool IsSpawned => Manager != null && Manager.ServerManager.Spawned.TryGetValue(Id, out var n) && ReferenceEquals(n, this);
         public NetworkConnection Owner => IsSpawned && owner != null ? owner : NetworkConnection.Empty;
-        public bool IsOwner => Owner.IsLocalClient;
         public NetworkManager NetworkManager => Manager != null ? Manager : NetworkManager.Main;
-        public bool IsServerInitialized => IsSpawned && Manager.ServerManager.Started;
-        public bool IsClientInitialized => IsSpawned && Manager.ClientManager.Started;
 
         internal void SetOwner(NetworkConnection conn)
         {
@@ -414,17 +354,7 @@ namespace FishNet.Object
             }
         }
 
-        public void GiveOwnership(NetworkConnection newOwner)
-        {
-            if (!IsSpawned) return;
-            var previous = Owner;
-            SetOwner(newOwner);
-            foreach (var b in Behaviours()) { b.OnOwnershipServer(previous); b.OnOwnershipClient(previous); }
-        }
-
-        public void RemoveOwnership() => GiveOwnership(null);
-
-        public void Despawn(DespawnType? despawnType = null)
+        public void Despawn()
         {
             if (!IsSpawned) { Debug.LogWarning($"Despawn: {name} is not spawned."); return; }
             Manager.ServerManager.Forget(this, true);
@@ -432,17 +362,8 @@ namespace FishNet.Object
 
         internal NetworkBehaviour[] Behaviours() => GetComponentsInChildren<NetworkBehaviour>(true).Where(b => b.NetworkObject == this).ToArray();
 
-        internal void Started()
-        {
-            foreach (var b in Behaviours()) Call(b.OnStartNetwork);
-            foreach (var b in Behaviours()) { Call(b.OnStartServer); Call(() => b.OnOwnershipServer(NetworkConnection.Empty)); }
-            foreach (var b in Behaviours()) { Call(b.OnStartClient); Call(() => b.OnOwnershipClient(NetworkConnection.Empty)); }
-        }
-
         internal void Stopped()
         {
-            foreach (var b in Behaviours()) Call(b.OnStopClient);
-            foreach (var b in Behaviours()) Call(b.OnStopServer);
             foreach (var b in Behaviours()) Call(b.OnStopNetwork);
         }
 
@@ -469,51 +390,26 @@ namespace FishNet.Object
 
         public NetworkConnection Owner { get { var n = NetworkObject; return n != null ? n.Owner : NetworkConnection.Empty; } }
         public bool IsOwner => Owner.IsLocalClient;
-        public bool IsSpawned { get { var n = NetworkObject; return n != null && n.IsSpawned; } }
-        public int ObjectId { get { var n = NetworkObject; return n != null ? n.ObjectId : -1; } }
         public NetworkManager NetworkManager { get { var n = NetworkObject; return n != null ? n.NetworkManager : NetworkManager.Main; } }
         public ServerManager ServerManager { get { var m = NetworkManager; return m == null ? null : m.ServerManager; } }
-        public ClientManager ClientManager { get { var m = NetworkManager; return m == null ? null : m.ClientManager; } }
-        public NetworkConnection LocalConnection { get { var c = ClientManager; return c != null ? c.Connection : NetworkConnection.Empty; } }
-        public bool IsServerStarted { get { var s = ServerManager; return s != null && s.Started; } }
-        public bool IsClientStarted { get { var c = ClientManager; return c != null && c.Started; } }
-        public bool IsServerInitialized => IsSpawned && IsServerStarted;
-        public bool IsClientInitialized => IsSpawned && IsClientStarted;
-        public bool IsServer => IsServerInitialized;
-        public bool IsClient => IsClientInitialized;
-        public bool IsHost => IsServerInitialized && IsClientInitialized;
 
         public virtual void Awake() { }
-        public virtual void OnStartNetwork() { }
         public virtual void OnStopNetwork() { }
-        public virtual void OnStartServer() { }
-        public virtual void OnStopServer() { }
-        public virtual void OnStartClient() { }
-        public virtual void OnStopClient() { }
-        public virtual void OnOwnershipServer(NetworkConnection prevOwner) { }
-        public virtual void OnOwnershipClient(NetworkConnection prevOwner) { }
 
         public void Spawn(GameObject go, NetworkConnection ownerConnection = null, EngineScene scene = default) => ServerManager.Spawn(go, ownerConnection, scene);
-        public void Spawn(NetworkObject nob, NetworkConnection ownerConnection = null, EngineScene scene = default) => ServerManager.Spawn(nob, ownerConnection, scene);
-        public void Despawn(GameObject go, DespawnType? despawnType = null) => ServerManager.Despawn(go);
-        public void Despawn(NetworkObject nob, DespawnType? despawnType = null) => ServerManager.Despawn(nob);
-        public void Despawn(DespawnType? despawnType = null) { var n = NetworkObject; if (n != null) n.Despawn(despawnType); }
-        public void GiveOwnership(NetworkConnection newOwner) { var n = NetworkObject; if (n != null) n.GiveOwnership(newOwner); }
-        public void RemoveOwnership() { var n = NetworkObject; if (n != null) n.RemoveOwnership(); }
     }
 }
 
+// The next three namespaces are named by scripts' using directives; one type each keeps the namespace.
 namespace FishNet.Object.Delegating
 {
-    public delegate void ServerRpcDelegate(FishNet.Serializing.Reader reader, Channel channel, NetworkConnection sender);
-    public delegate void ClientRpcDelegate(FishNet.Serializing.Reader reader, Channel channel);
+    public delegate void ClientRpcDelegate(FishNet.Serializing.Reader reader);
 }
 
 namespace FishNet.Serializing
 {
     // In one process nothing is serialized: RPC arguments are passed as they are.
     public class Reader { }
-    public class Writer { }
 }
 
 namespace GameKit.Dependencies.Utilities.Types
@@ -524,44 +420,25 @@ namespace GameKit.Dependencies.Utilities.Types
 
 namespace FishNet.Managing.Scened
 {
-    public enum ReplaceOption { None, OnlineOnly, All }
-
     public class SceneLookupData
     {
         public string Name;
-        public int Handle;
         public SceneLookupData(string name) { Name = name; }
-        public static implicit operator SceneLookupData(string name) => new SceneLookupData(name);
     }
-
-    public class LoadOptions { public bool AutomaticallyUnload = true; public bool AllowStacking; public bool ReloadScenes; public bool Addressables; }
 
     public class SceneLoadData
     {
-        public SceneLookupData PreferredActiveScene;
         public SceneLookupData[] SceneLookupDatas = new SceneLookupData[0];
-        public NetworkObject[] MovedNetworkObjects = new NetworkObject[0];
-        public ReplaceOption ReplaceScenes = ReplaceOption.None;
-        public LoadOptions Options = new LoadOptions();
-        public SceneLoadData() { }
         public SceneLoadData(string sceneName) : this(new[] { sceneName }) { }
         public SceneLoadData(string[] sceneNames) { SceneLookupDatas = sceneNames.Select(n => new SceneLookupData(n)).ToArray(); }
-        public SceneLoadData(EngineScene scene) : this(scene.name) { }
     }
 
     public class SceneUnloadData
     {
         public SceneLookupData[] SceneLookupDatas = new SceneLookupData[0];
-        public SceneUnloadData() { }
         public SceneUnloadData(string sceneName) : this(new[] { sceneName }) { }
         public SceneUnloadData(string[] sceneNames) { SceneLookupDatas = sceneNames.Select(n => new SceneLookupData(n)).ToArray(); }
-        public SceneUnloadData(EngineScene scene) : this(scene.name) { }
     }
-
-    public class LoadQueueData { public NetworkConnection[] Connections; public SceneLoadData SceneLoadData; public bool AsServer = true; }
-    public class UnloadQueueData { public NetworkConnection[] Connections; public SceneUnloadData SceneUnloadData; public bool AsServer = true; }
-    public struct SceneLoadEndEventArgs { public LoadQueueData QueueData; public EngineScene[] LoadedScenes; public string[] SkippedSceneNames; }
-    public struct SceneUnloadEndEventArgs { public UnloadQueueData QueueData; public List<EngineScene> UnloadedScenes; }
 
     // FishNet's scene manager in one process: a scene named for connections is loaded additively into the
     // engine once (every connection that has it shares it) and unloaded when no connection still has it.
@@ -569,59 +446,33 @@ namespace FishNet.Managing.Scened
     public class SceneManager
     {
         public NetworkManager NetworkManager { get; }
-        public bool MoveClientObjects { get; private set; }
-        public event Action<SceneLoadEndEventArgs> OnLoadEnd;
-        public event Action<SceneUnloadEndEventArgs> OnUnloadEnd;
         readonly Dictionary<string, HashSet<NetworkConnection>> present = new Dictionary<string, HashSet<NetworkConnection>>();
-        readonly HashSet<string> loading = new HashSet<string>(), kept = new HashSet<string>();
+        readonly HashSet<string> loading = new HashSet<string>();
 
         internal SceneManager(NetworkManager manager) { NetworkManager = manager; }
 
-        // Which connections have the scene (empty when it is not loaded through this manager).
-        public NetworkConnection[] ConnectionsIn(string sceneName) => present.TryGetValue(sceneName, out var s) ? s.ToArray() : new NetworkConnection[0];
-
-        // Kept as a setting: in one process an unloaded scene's objects go with it.
-        public void SetMoveClientObjects(bool value) => MoveClientObjects = value;
-        public void LoadConnectionScenes(NetworkConnection conn, SceneLoadData sceneLoadData) => LoadConnectionScenes(new[] { conn }, sceneLoadData);
+        // A setting only: in one process an unloaded scene's objects go with it.
+        public void SetMoveClientObjects(bool value) { }
         public void LoadConnectionScenes(NetworkConnection[] conns, SceneLoadData sceneLoadData) => NetworkManager.StartCoroutine(Load(conns, sceneLoadData));
-        public void LoadGlobalScenes(SceneLoadData sceneLoadData) => LoadConnectionScenes(NetworkManager.ServerManager.Clients.Values.ToArray(), sceneLoadData);
         public void UnloadConnectionScenes(NetworkConnection conn, SceneUnloadData sceneUnloadData) => UnloadConnectionScenes(new[] { conn }, sceneUnloadData);
         public void UnloadConnectionScenes(NetworkConnection[] conns, SceneUnloadData sceneUnloadData)
         {
-            var unloaded = new List<EngineScene>();
             foreach (var look in sceneUnloadData.SceneLookupDatas)
                 if (present.TryGetValue(look.Name, out var set))
                 {
                     foreach (var c in conns) if (c != null) set.Remove(c);
-                    var s = UnloadIfEmpty(look.Name);
-                    if (s.HasValue) unloaded.Add(s.Value);
+                    UnloadIfEmpty(look.Name);
                 }
-            OnUnloadEnd?.Invoke(new SceneUnloadEndEventArgs { QueueData = new UnloadQueueData { Connections = conns, SceneUnloadData = sceneUnloadData }, UnloadedScenes = unloaded });
-        }
-        public void UnloadGlobalScenes(SceneUnloadData sceneUnloadData)
-        {
-            foreach (var look in sceneUnloadData.SceneLookupDatas) kept.Remove(look.Name);
-            UnloadConnectionScenes(sceneUnloadData.SceneLookupDatas.SelectMany(l => ConnectionsIn(l.Name)).Distinct().ToArray(), sceneUnloadData);
         }
 
         static SceneManager Of(NetworkManager nm) => (nm != null ? nm : NetworkManager.Main).SceneManager;
         public static void SetMoveClientObjects(bool value, NetworkManager networkManager = null) => Of(networkManager).SetMoveClientObjects(value);
-        public static void LoadConnectionScenes(NetworkConnection conn, SceneLoadData sceneLoadData, NetworkManager networkManager = null) => Of(networkManager).LoadConnectionScenes(conn, sceneLoadData);
-        public static void LoadConnectionScenes(NetworkConnection[] conns, SceneLoadData sceneLoadData, NetworkManager networkManager = null) => Of(networkManager).LoadConnectionScenes(conns, sceneLoadData);
-        public static void LoadGlobalScenes(SceneLoadData sceneLoadData, NetworkManager networkManager = null) => Of(networkManager).LoadGlobalScenes(sceneLoadData);
         public static void UnloadConnectionScenes(NetworkConnection conn, SceneUnloadData sceneUnloadData, NetworkManager networkManager = null) => Of(networkManager).UnloadConnectionScenes(conn, sceneUnloadData);
-        public static void UnloadConnectionScenes(NetworkConnection[] conns, SceneUnloadData sceneUnloadData, NetworkManager networkManager = null) => Of(networkManager).UnloadConnectionScenes(conns, sceneUnloadData);
-        public static void UnloadGlobalScenes(SceneUnloadData sceneUnloadData, NetworkManager networkManager = null) => Of(networkManager).UnloadGlobalScenes(sceneUnloadData);
 
         IEnumerator Load(NetworkConnection[] conns, SceneLoadData data)
         {
             conns = conns.Where(c => c != null && c.IsActive).ToArray();
             var names = data.SceneLookupDatas.Select(l => l.Name).ToList();
-            if (data.ReplaceScenes != ReplaceOption.None)
-                foreach (var c in conns)
-                    foreach (var other in present.Where(p => p.Value.Contains(c) && !names.Contains(p.Key)).Select(p => p.Key).ToList())
-                        UnloadConnectionScenes(c, new SceneUnloadData(other));
-            var loaded = new List<EngineScene>();
             foreach (var name in names)
             {
                 if (!present.ContainsKey(name))
@@ -632,7 +483,6 @@ namespace FishNet.Managing.Scened
                         while (op != null && !op.isDone) yield return null;
                         loading.Remove(name);
                         present[name] = new HashSet<NetworkConnection>();
-                        if (!data.Options.AutomaticallyUnload) kept.Add(name);
                         var fresh = EngineScenes.GetSceneByName(name);
                         if (fresh.IsValid())
                             foreach (var root in fresh.GetRootGameObjects())
@@ -643,18 +493,7 @@ namespace FishNet.Managing.Scened
                 }
                 if (!present.TryGetValue(name, out var set)) continue;
                 foreach (var c in conns) if (c.IsActive) set.Add(c);
-                var scene = EngineScenes.GetSceneByName(name);
-                if (scene.IsValid()) loaded.Add(scene);
             }
-            if (loaded.Count > 0)
-                foreach (var nob in data.MovedNetworkObjects)
-                    if (nob != null && nob.transform.parent == null) EngineScenes.MoveGameObjectToScene(nob.gameObject, loaded[0]);
-            if (data.PreferredActiveScene != null)
-            {
-                var active = EngineScenes.GetSceneByName(data.PreferredActiveScene.Name);
-                if (active.IsValid()) EngineScenes.SetActiveScene(active);
-            }
-            OnLoadEnd?.Invoke(new SceneLoadEndEventArgs { QueueData = new LoadQueueData { Connections = conns, SceneLoadData = data }, LoadedScenes = loaded.ToArray(), SkippedSceneNames = new string[0] });
         }
 
         // A dropped connection leaves every scene it had.
@@ -665,7 +504,7 @@ namespace FishNet.Managing.Scened
 
         EngineScene? UnloadIfEmpty(string name)
         {
-            if (present[name].Count > 0 || kept.Contains(name)) return null;
+            if (present[name].Count > 0) return null;
             present.Remove(name);
             var scene = EngineScenes.GetSceneByName(name);
             if (!scene.IsValid()) return null;

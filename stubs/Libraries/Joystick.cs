@@ -1,5 +1,5 @@
-// Stand-in for the Joystick Pack: the host holds the stick at a direction (Direction, at most length 1);
-// Horizontal and Vertical read from it, as the on-screen stick gives them.
+// Stand-in for the Joystick Pack: the host holds the stick at a direction (Direction, at most length 1),
+// as the on-screen stick gives it.
 using UnityEngine;
 
 public class Joystick : MonoBehaviour
@@ -10,8 +10,6 @@ public class Joystick : MonoBehaviour
         get => input;
         set => input = value.magnitude > 1f ? value.normalized : value;
     }
-    public float Horizontal => input.x;
-    public float Vertical => input.y;
 }
 
 public class FloatingJoystick : Joystick { }

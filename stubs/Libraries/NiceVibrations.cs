@@ -6,7 +6,7 @@ namespace Lofelt.NiceVibrations
 {
     public static class HapticPatterns
     {
-        public enum PresetType { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact, RigidImpact, SoftImpact, None }
+        public enum PresetType { Warning, LightImpact, MediumImpact, HeavyImpact, None }
 
         public static readonly List<PresetType> PlayedPresets = new List<PresetType>();
 

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Threading.Tasks;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -16,9 +15,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal T result;
         internal AsyncOperationStatus status;
         internal Exception error;
-        internal bool done, released;
+        internal bool done;
         internal Action<AsyncOperationHandle<T>> completed;
-        internal TaskCompletionSource<T> tcs;
         internal LoadOperation(string key) { this.key = key; }
 
         internal void Finish()
@@ -32,7 +30,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
                 else { status = AsyncOperationStatus.Failed; error = new Exception($"Addressables: no asset of type {typeof(T).Name} at key '{key}'"); }
             }
             catch (Exception e) { status = AsyncOperationStatus.Failed; error = e; }
-            tcs?.TrySetResult(result);
             var c = completed; completed = null;
             try { c?.Invoke(new AsyncOperationHandle<T>(this)); } catch (Exception e) { Debug.LogException(e); }
         }
@@ -44,26 +41,14 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         internal readonly LoadOperation<TObject> op;
         internal AsyncOperationHandle(LoadOperation<TObject> op) { this.op = op; }
 
-        public bool IsValid() => op != null && !op.released;
         public bool IsDone => op != null && op.done;
         public AsyncOperationStatus Status => op?.status ?? AsyncOperationStatus.None;
         public TObject Result => op != null ? op.result : default;
         public Exception OperationException => op?.error;
-        public float PercentComplete => IsDone ? 1f : 0f;
-        public object DebugName => op?.key;
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add { if (op == null) return; if (op.done) value?.Invoke(this); else op.completed += value; }
             remove { if (op != null) op.completed -= value; }
-        }
-        public Task<TObject> Task
-        {
-            get
-            {
-                if (op == null) return System.Threading.Tasks.Task.FromResult(default(TObject));
-                if (op.tcs == null) { op.tcs = new TaskCompletionSource<TObject>(); if (op.done) op.tcs.TrySetResult(op.result); }
-                return op.tcs.Task;
-            }
         }
         public TObject WaitForCompletion() { op?.Finish(); return Result; }
 
@@ -94,7 +79,8 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<TObject>(op);
         }
 
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { if (handle.op != null) handle.op.released = true; }
+        // Nothing is held after a load: releasing frees nothing.
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
 
         // The file for a key: the key as a path under the root (with or without its extension).
         internal static string Find(string key)

@@ -14,26 +14,16 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => On(DOTween.To(() => target.position, x => target.position = Snap(x, snapping), endValue, duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.position, x => { var p = target.position; p.x = snapping ? Mathf.Round(x.x) : x.x; target.position = p; }, new Vector3(endValue, 0, 0), duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.position, x => { var p = target.position; p.y = snapping ? Mathf.Round(x.y) : x.y; target.position = p; }, new Vector3(0, endValue, 0), duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.position, x => { var p = target.position; p.z = snapping ? Mathf.Round(x.z) : x.z; target.position = p; }, new Vector3(0, 0, endValue), duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.localPosition, x => target.localPosition = Snap(x, snapping), endValue, duration), target);
+        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveX(this Transform target, float endValue, float duration)
+            => On(DOTween.To(() => target.position, x => { var p = target.position; p.x = x.x; target.position = p; }, new Vector3(endValue, 0, 0), duration), target);
+        public static TweenerCore<Vector3, Vector3, VectorOptions> DOMoveY(this Transform target, float endValue, float duration)
+            => On(DOTween.To(() => target.position, x => { var p = target.position; p.y = x.y; target.position = p; }, new Vector3(0, endValue, 0), duration), target);
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, Vector3 endValue, float duration)
             => On(DOTween.To(() => target.localScale, x => target.localScale = x, endValue, duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => On(DOTween.To(() => target.eulerAngles, x => target.eulerAngles = x, endValue, duration), target);
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => On(DOTween.To(() => target.localEulerAngles, x => target.localEulerAngles = x, endValue, duration), target);
 
         // Punch: a damped oscillation of the scale toward `punch` that settles back where it started.
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
             => Punch(target, () => target.localScale, v => target.localScale = v, punch, duration, vibrato, elasticity);
-        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false)
-            => Punch(target, () => target.localPosition, v => target.localPosition = Snap(v, snapping), punch, duration, vibrato, elasticity);
         static Tweener Punch(Transform target, DOGetter<Vector3> get, DOSetter<Vector3> set, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             Vector3 start = default;
@@ -47,8 +37,7 @@ namespace DG.Tweening
             return DOTween.Register(t);
         }
 
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
-        public static int DOComplete(this Component target) => DOTween.Complete(target);
+        public static int DOKill(this Component target) => DOTween.Kill(target);
     }
 
     public static class DOTweenModuleUI
@@ -57,38 +46,25 @@ namespace DG.Tweening
 
         public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
             => On(DOTween.ToAlpha(() => target.color, x => target.color = x, endValue, duration), target);
-        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Graphic target, Color endValue, float duration)
-            => On(DOTween.To(() => target.color, x => target.color = x, endValue, duration), target);
-        public static TweenerCore<float, float, FloatOptions> DOFillAmount(this Image target, float endValue, float duration)
-            => On(DOTween.To(() => target.fillAmount, x => target.fillAmount = x, Mathf.Clamp01(endValue), duration), target);
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.anchoredPosition, x => target.anchoredPosition = snapping ? new Vector2(Mathf.Round(x.x), Mathf.Round(x.y)) : x, endValue, duration), target);
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.anchoredPosition, x => { var p = target.anchoredPosition; p.x = snapping ? Mathf.Round(x.x) : x.x; target.anchoredPosition = p; }, new Vector2(endValue, 0), duration), target);
-        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.anchoredPosition, x => { var p = target.anchoredPosition; p.y = snapping ? Mathf.Round(x.y) : x.y; target.anchoredPosition = p; }, new Vector2(0, endValue), duration), target);
-        public static TweenerCore<float, float, FloatOptions> DOValue(this Slider target, float endValue, float duration, bool snapping = false)
-            => On(DOTween.To(() => target.value, x => target.value = snapping ? Mathf.Round(x) : x, endValue, duration), target);
+        public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPosX(this RectTransform target, float endValue, float duration)
+            => On(DOTween.To(() => target.anchoredPosition, x => { var p = target.anchoredPosition; p.x = x.x; target.anchoredPosition = p; }, new Vector2(endValue, 0), duration), target);
+        public static TweenerCore<float, float, FloatOptions> DOValue(this Slider target, float endValue, float duration)
+            => On(DOTween.To(() => target.value, x => target.value = x, endValue, duration), target);
 
         // Counts the text from one number to another ("1,234" with the thousands separator).
-        public static TweenerCore<int, int, NoOptions> DOCounter(this Text target, int fromValue, int endValue, float duration, bool addThousandsSeparator = true, CultureInfo culture = null)
+        public static TweenerCore<int, int, NoOptions> DOCounter(this Text target, int fromValue, int endValue, float duration)
         {
             int v = fromValue;
-            var ci = culture ?? CultureInfo.InvariantCulture;
-            var t = DOTween.To(() => v, x => { v = x; target.text = addThousandsSeparator ? v.ToString("N0", ci) : v.ToString(); }, endValue, duration);
+            var ci = CultureInfo.InvariantCulture;
+            var t = DOTween.To(() => v, x => { v = x; target.text = v.ToString("N0", ci); }, endValue, duration);
             return On(t, target);
         }
     }
 
     public static class DOVirtual
     {
-        // Calls back after `delay` seconds (of real time by default, as in DOTween).
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
-            => DOTween.Register(new CallbackTweener(delay, null) { onStepComplete = callback, isIndependentUpdate = ignoreTimeScale, easeType = Ease.Linear });
-        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
-        {
-            float v = from;
-            return DOTween.To(() => v, x => { v = x; onVirtualUpdate?.Invoke(v); }, to, duration);
-        }
+        // Calls back after `delay` seconds of real time (as DOTween does by default).
+        public static Tween DelayedCall(float delay, TweenCallback callback)
+            => DOTween.Register(new CallbackTweener(delay, null) { onStepComplete = callback, isIndependentUpdate = true, easeType = Ease.Linear });
     }
 }

@@ -9,8 +9,8 @@ namespace UnityEngine.AI
 
     public class NavMeshAgent : Behaviour
     {
-        public float speed = 3.5f, acceleration = 8f, angularSpeed = 120f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool updatePosition = true, updateRotation = true, autoBraking = true;
+        public float speed = 3.5f, stoppingDistance;
+        public bool updatePosition = true, updateRotation = true;
         bool hasDest, stopped, placed;
         Vector3 dest, sim, vel;
 
@@ -22,8 +22,6 @@ namespace UnityEngine.AI
         public bool hasPath => hasDest && isActiveAndEnabled;
         public bool isStopped { get => stopped; set => stopped = value; }
         public Vector3 velocity { get => vel; set => vel = value; }
-        public Vector3 desiredVelocity => hasPath && !stopped ? Flat(dest - Current).normalized * speed : Vector3.zero;
-        public Vector3 destination { get => hasDest ? dest : Current; set => SetDestination(value); }
         public float remainingDistance => hasDest ? Flat(dest - Current).magnitude : 0f;
         public Vector3 nextPosition
         {
@@ -37,13 +35,6 @@ namespace UnityEngine.AI
             dest = target; hasDest = true;
             return true;
         }
-        public void ResetPath() { hasDest = false; vel = Vector3.zero; }
-        public bool Warp(Vector3 newPosition)
-        {
-            sim = newPosition; placed = true; transform.position = newPosition; vel = Vector3.zero;
-            return true;
-        }
-        public void Move(Vector3 offset) => nextPosition = Current + offset;
 
         void Update()
         {
@@ -69,6 +60,5 @@ namespace Unity.AI.Navigation
     {
         public NavMeshData navMeshData { get; set; }
         public void BuildNavMesh() => navMeshData = new NavMeshData { name = name };
-        public void RemoveData() => navMeshData = null;
     }
 }

@@ -30,47 +30,17 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0) until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < until) return true;
-                until = -1; return false;
-            }
-        }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> completedHandlers;
         public float progress { get; internal set; }
         public bool isDone { get; private set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value?.Invoke(this); else completedHandlers += value; }
-            remove => completedHandlers -= value;
-        }
         internal Action<AsyncOperation> tick;   // advanced once a frame by the loop until done
         internal void Complete()
         {
             if (isDone) return;
             progress = 1f; isDone = true;
-            var h = completedHandlers; completedHandlers = null;
-            Engine.Safe(() => h?.Invoke(this));
         }
     }
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -56,26 +55,19 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static float frameTime, fixedTimeV, unscaledTimeV, dt, udt, levelLoadTime;
+        internal static float frameTime, fixedTimeV, unscaledTimeV, dt, udt;
         internal static bool inFixed;
         public static float time => inFixed ? fixedTimeV : frameTime;
-        public static double timeAsDouble => time;
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
         public static float unscaledDeltaTime => udt;
-        public static float unscaledTime => unscaledTimeV;
-        public static float fixedTime => fixedTimeV;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float smoothDeltaTime => dt;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => unscaledTimeV;
-        public static double realtimeSinceStartupAsDouble => unscaledTimeV;
-        public static float timeSinceLevelLoad => frameTime - levelLoadTime;
         public static int frameCount { get; internal set; }
         internal static void ResetClock()
         {
-            frameTime = fixedTimeV = unscaledTimeV = dt = udt = levelLoadTime = 0; inFixed = false;
+            frameTime = fixedTimeV = unscaledTimeV = dt = udt = 0; inFixed = false;
             frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f;
         }
     }
@@ -104,7 +96,7 @@ namespace UnityEngine
         internal sealed class Messages
         {
             public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
-            public MethodInfo TriggerEnter, TriggerExit, TriggerStay, CollisionEnter, CollisionExit, AppQuit;
+            public MethodInfo TriggerEnter, TriggerExit, TriggerStay, CollisionEnter, CollisionExit;
             public int order; public bool updates;
         }
         static readonly Dictionary<Type, Messages> msgCache = new Dictionary<Type, Messages>();
@@ -118,7 +110,6 @@ namespace UnityEngine
                 TriggerEnter = Find(t, "OnTriggerEnter", typeof(Collider)), TriggerExit = Find(t, "OnTriggerExit", typeof(Collider)),
                 TriggerStay = Find(t, "OnTriggerStay", typeof(Collider)),
                 CollisionEnter = Find(t, "OnCollisionEnter", typeof(Collision)), CollisionExit = Find(t, "OnCollisionExit", typeof(Collision)),
-                AppQuit = Find(t, "OnApplicationQuit"),
                 order = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0
             };
             m.updates = m.Update != null || m.FixedUpdate != null || m.LateUpdate != null;
@@ -152,13 +143,6 @@ namespace UnityEngine
         {
             if (a == null) return;
             foreach (Action h in a.GetInvocationList()) Safe(h);
-        }
-
-        internal static void Broadcast(Func<Messages, MethodInfo> pick, object arg)
-        {
-            foreach (var g in AllGameObjects(false).ToList())
-                foreach (var c in g.components.ToArray())
-                    if (c is Behaviour b && b.live) Call(b, pick(Msg(b.GetType())), arg);
         }
 
         // ---- object life ----

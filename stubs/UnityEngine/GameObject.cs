@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             if (!IsAlive) return null;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (var req in new[] { rc.m_Type0 })
                 {
                     if (req == null) continue;
                     if (req == typeof(RectTransform)) { if (!(tr is RectTransform)) SwapToRectTransform(); }
@@ -98,11 +98,8 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() { foreach (var c in components) if (c.IsAlive && c is T t) return t; return default; }
-        public Component GetComponent(string type) { foreach (var c in components) if (c.IsAlive && c.GetType().Name == type) return c; return null; }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c.IsAlive && c is T t) l.Add(t); return l.ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return default;
@@ -113,13 +110,6 @@ namespace UnityEngine
                 var r = ch.go.GetComponentInChildren<T>(includeInactive); if (r != null) return r;
             }
             return default;
-        }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy) return null;
-            var c = GetComponent(type); if (c != null) return c;
-            foreach (var ch in tr.children) { if (!ch.IsAlive) continue; var r = ch.go.GetComponentInChildren(type, includeInactive); if (r != null) return r; }
-            return null;
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -155,6 +145,5 @@ namespace UnityEngine
             foreach (var g in Engine.AllGameObjects(false)) if (g.tagName == tag) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
     }
 }

@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum QueryTriggerInteraction { UseGlobal, Collide = 2 }
+    [Flags] public enum RigidbodyConstraints { FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112 }
+    [Flags] public enum CollisionFlags { None = 0, Below = 4 }
 
     public class Collider : Component
     {
@@ -68,16 +67,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-        internal override Vector3 LocalCenter => center;
-        internal override Vector3 LocalSize { get { var s = Vector3.one * (2 * radius); s[direction] = Math.Max(height, 2 * radius); return s; } }
-    }
-
     public class CharacterController : Collider
     {
         public float radius { get; set; } = 0.5f;
@@ -103,11 +92,10 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        internal Vector3? moveTo; internal Quaternion? turnTo;
+        internal Vector3? moveTo;
         public Vector3 velocity { get; set; }
         public Vector3 linearVelocity { get => velocity; set => velocity = value; }
         public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
@@ -117,23 +105,13 @@ namespace UnityEngine
             get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
             set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
         }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 p) => moveTo = p;
-        public void MoveRotation(Quaternion r) => turnTo = r;
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            float m = mass > 0 ? mass : 1f;
-            velocity += mode switch { ForceMode.Force => f / m * Time.fixedDeltaTime, ForceMode.Acceleration => f * Time.fixedDeltaTime, ForceMode.Impulse => f / m, _ => f };
-        }
 
         // One fixed step: pending moves apply; a dynamic body moves by its velocity, and falls under gravity
         // onto the ground, the plane y = 0 (the stand-in has no other surfaces to land on).
         internal void Step(float dt)
         {
             if (moveTo.HasValue) { transform.position = moveTo.Value; moveTo = null; }
-            if (turnTo.HasValue) { transform.rotation = turnTo.Value; turnTo = null; }
             if (isKinematic) return;
             if (useGravity && transform.position.y > 0) velocity += Physics.gravity * dt;
             if (velocity == Vector3.zero) return;
@@ -150,9 +128,7 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
         public Vector3 relativeVelocity { get; internal set; }
     }
 
@@ -163,7 +139,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public static class Physics

@@ -6,13 +6,6 @@ using System.Linq;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
-
-    public struct LoadSceneParameters
-    {
-        public LoadSceneMode loadSceneMode;
-        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
-    }
 
     internal sealed class SceneData
     {
@@ -25,15 +18,10 @@ namespace UnityEngine.SceneManagement
         readonly int m_Handle;
         internal Scene(int handle) { m_Handle = handle; }
         internal SceneData Data => SceneManager.ByHandle(m_Handle);
-        public int handle => m_Handle;
         public string name => Data?.name;
-        public string path => Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity";
-        public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data?.isLoaded ?? false;
-        public int rootCount => Data?.roots.Count(g => g.IsAlive) ?? 0;
         public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.roots.Where(g => g.IsAlive).ToArray() ?? new GameObject[0];
-        public void GetRootGameObjects(List<GameObject> into) { into.Clear(); into.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene o) => m_Handle == o.m_Handle;
@@ -51,10 +39,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<Action> pending = new List<Action>();
         static SceneData active, building, dontDestroy;
         static int nextHandle;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         // Host: a scene is made by calling build while new objects go into it.
         public static void RegisterScene(string name, int buildIndex, Action build)
@@ -87,16 +71,8 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => byIndex.Count;
         public static Scene GetActiveScene() => new Scene(TargetSceneNoBuild().handle);
         static SceneData TargetSceneNoBuild() => active != null && active.isLoaded ? active : (active = NewScene("Untitled", -1, true));
-        public static bool SetActiveScene(Scene scene)
-        {
-            var d = scene.Data; if (d == null || !d.isLoaded || d == dontDestroy) return false;
-            var old = GetActiveScene(); active = d;
-            if (old != scene) Engine.Safe(() => activeSceneChanged?.Invoke(old, scene));
-            return true;
-        }
         public static Scene GetSceneByName(string name) { var s = loaded.FirstOrDefault(x => x.name == name); return s == null ? default : new Scene(s.handle); }
         public static Scene GetSceneAt(int index) => new Scene(loaded[index].handle);
 
@@ -104,9 +80,7 @@ namespace UnityEngine.SceneManagement
         static void Check(string name) { if (!byName.ContainsKey(name)) throw new ArgumentException($"Scene '{name}' couldn't be loaded because it has not been added to the build settings."); }
 
         public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadScene(NameOf(sceneBuildIndex), mode);
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneParameters p) => LoadScene(sceneName, p.loadSceneMode);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             Check(sceneName);
@@ -115,10 +89,8 @@ namespace UnityEngine.SceneManagement
             else Load(sceneName, mode);
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters p) => LoadSceneAsync(sceneName, p.loadSceneMode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             Check(sceneName);
@@ -136,9 +108,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { var s = loaded.FirstOrDefault(x => x.buildIndex == sceneBuildIndex); return UnloadSceneAsync(s == null ? default : new Scene(s.handle)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) => UnloadSceneAsync(scene);
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var d = scene.Data;
@@ -168,8 +138,7 @@ namespace UnityEngine.SceneManagement
             if (!d.isLoaded) return;
             foreach (var g in d.roots.ToArray()) Engine.DestroyNow(g);
             d.isLoaded = false; d.roots.Clear(); loaded.Remove(d);
-            if (active == d) { var old = new Scene(d.handle); active = loaded.FirstOrDefault(); if (active != null) Engine.Safe(() => activeSceneChanged?.Invoke(old, new Scene(active.handle))); }
-            Engine.Safe(() => sceneUnloaded?.Invoke(new Scene(d.handle)));
+            if (active == d) active = loaded.FirstOrDefault();
         }
 
         static void Load(string name, LoadSceneMode mode)
@@ -181,14 +150,11 @@ namespace UnityEngine.SceneManagement
                 foreach (var s in loaded.ToArray()) Unload(s);
             }
             var scene = NewScene(name, index, true);
-            var old = active;
             bool becomesActive = mode == LoadSceneMode.Single || active == null || !active.isLoaded;
-            if (becomesActive) { active = scene; Time.levelLoadTime = Time.frameTime; }
+            if (becomesActive) active = scene;
             var prevBuilding = building; building = scene;
             try { Engine.Safe(build); }
             finally { building = prevBuilding; }
-            if (becomesActive) Engine.Safe(() => activeSceneChanged?.Invoke(old == null ? default : new Scene(old.handle), new Scene(scene.handle)));
-            Engine.Safe(() => sceneLoaded?.Invoke(new Scene(scene.handle), mode));
         }
     }
 }
