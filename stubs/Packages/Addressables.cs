@@ -82,36 +82,13 @@ namespace UnityEngine.AddressableAssets
         // Nothing is held after a load: releasing frees nothing.
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
 
-        // The file for a key: the key as a path under the root (with or without its extension).
-        internal static string Find(string key)
+        // A key is a path under the root, with or without its extension, loaded as Resources loads its files.
+        internal static object Load(string key, Type type)
         {
             key = key.Replace('\\', '/');
             if (key.StartsWith("Assets/Addressables/", StringComparison.OrdinalIgnoreCase)) key = key.Substring("Assets/Addressables/".Length);
-            var path = Path.Combine(Root, key);
-            if (File.Exists(path)) return path;
-            var dir = Path.GetDirectoryName(path);
-            if (Directory.Exists(dir))
-                foreach (var f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*")) return f;
-            return null;
-        }
-
-        // A text file is a TextAsset; any other file a blank Sprite or Texture2D named after it.
-        internal static object Load(string key, Type type)
-        {
-            var path = Find(key);
-            if (path == null) return null;
-            string name = Path.GetFileNameWithoutExtension(path), ext = Path.GetExtension(path).ToLowerInvariant();
-            bool text = ext == ".json" || ext == ".txt" || ext == ".csv" || ext == ".bytes" || ext == ".xml";
-            if (type == typeof(TextAsset) || (text && type.IsAssignableFrom(typeof(TextAsset))))
-                return new TextAsset(File.ReadAllText(path)) { name = name };
-            if (type == typeof(Texture2D)) return new Texture2D(4, 4) { name = name };
-            if (type == typeof(Sprite) || type.IsAssignableFrom(typeof(Sprite)))
-            {
-                var s = Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-                s.name = name;
-                return s;
-            }
-            return null;
+            var file = Resources.FindFile(Root, key);
+            return file == null ? null : Resources.Make(file, type);
         }
     }
 }

@@ -61,11 +61,11 @@ namespace UnityEngine
         static string Root => Path.Combine(AppContext.BaseDirectory, "Assets/Resources");
         internal static void ClearCache() => cache.Clear();
 
-        // The file for a resource path: the path as given, or a file of that name with any extension.
-        static string FindFile(string path)
+        // The file for a path under root (Resources, or Addressables): the path as given, or a file of that name with any extension.
+        internal static string FindFile(string root, string path)
         {
             path = path.Replace('\\', '/').Trim('/');
-            var full = Path.Combine(Root, path);
+            var full = Path.Combine(root, path);
             if (File.Exists(full)) return full;
             var dir = Path.GetDirectoryName(full); var stem = Path.GetFileName(full);
             if (!Directory.Exists(dir)) return null;
@@ -90,14 +90,15 @@ namespace UnityEngine
             if (path == null) return null;
             var key = (path.Replace('\\', '/').Trim('/'), type);
             if (cache.TryGetValue(key, out var hit) && hit) return hit;
-            var file = FindFile(path);
+            var file = FindFile(Root, path);
             if (file == null) return null;
             var obj = Make(file, type);
             if (obj != null) cache[key] = obj;
             return obj;
         }
 
-        static Object Make(string file, Type type)
+        // The asset a file stands for, as the type asked for: text, or a blank sprite, sound or prefab named after it.
+        internal static Object Make(string file, Type type)
         {
             string name = Path.GetFileNameWithoutExtension(file);
             if (type == typeof(Object)) type = KindOf(file);

@@ -34,8 +34,6 @@ public class CSVLevelData
 
 public class CSVBoosterData
 {
-    public string ID;
-    public string Name;
 }
 
 public class CSVQuestData

@@ -160,7 +160,6 @@ public class BoosterInGameCTL : MonoBehaviour
             return;
         }
         ListProgressBooster[index].fillAmount = Mathf.Clamp01((float)timeLeft.TotalSeconds / duration);
-        SetProgressActive(index, timeLeft > TimeSpan.Zero);
     }
 
     public void OffInidicator()
