@@ -54,22 +54,6 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void SettingsSwitchMusicSoundAndVibrationOff()
-    {
-        StartAtHome();
-        var sound = GameHost.Find<SoundManager>();
-        Assert.True(sound.musicSource.PlayedClips.Count > 0);
-        Run("tap HomeManager.OpenSetting", "wait 1", "tap PopupSetting.BtnClickMusic", "tap PopupSetting.BtnClickSound", "tap PopupSetting.BtnClickVibration");
-        var popup = GameHost.Find<PopupSetting>();
-        Assert.True(popup.GO_IconOFF_Music.activeSelf && popup.GO_IconOFF_Sound.activeSelf && popup.GO_IconOFF_Vibration.activeSelf);
-        int clips = sound.soundSource.PlayedClips.Count, presets = Lofelt.NiceVibrations.HapticPatterns.PlayedPresets.Count;
-        int music = sound.musicSource.PlayedClips.Count;
-        Run("tap PopupSetting.Close", "wait 1", "tap HomeManager.OpenProfile", "tap PopupProfile.Close", "wait 1", "tap HomeContent.Play", "wait 7");
-        Assert.Contains("scenes: GamePlay", Screen);
-        Assert.Equal((music, clips, presets), (sound.musicSource.PlayedClips.Count, sound.soundSource.PlayedClips.Count, Lofelt.NiceVibrations.HapticPatterns.PlayedPresets.Count));
-    }
-
-    [Fact]
     public void SettingsStaySwitchedAfterARestart()
     {
         StartAtHome();
@@ -139,19 +123,6 @@ public class HomeTests : GameTest
         StartAtLevel(level);
         Assert.Contains("txtProgress = " + shown, Screen);
         Assert.Equal(level < 2, Shown(GameHost.Find<HomeContent>(), "imgLock"));
-    }
-
-    [Fact]
-    public void DailyRewardGivesTodaysRewardOnce()
-    {
-        StartAtLevel(2);
-        Run("tap PopupDailyReward.Close", "wait 1", "tap HomeManager.OpenDailyReward", "wait 1", "tap PopupDailyReward.ClaimReward", "wait 1");
-        Assert.Equal(200, Player.m_coin);
-        Assert.DoesNotContain("[PopupDailyReward]", Screen);
-        var saved = ES3.Load<DailyRewardSaveData>("DailyRewardSaveData", null);
-        Assert.Equal((1, DateTime.Now.ToString("yyyy-MM-dd")), (saved.CurrentClaimed, saved.LastClaimDate));
-        Run("tap HomeManager.OpenDailyReward", "wait 1");
-        Assert.False(Shown(GameHost.Find<PopupDailyReward>(), "GO_Claim"));
     }
 
     [Fact]

@@ -67,6 +67,22 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void ThreeRewardedAdsPassTheLevel()
+    {
+        PlayLevel();
+        Run("tap MainCanvas.OpenWatchAdsToPassLevel");
+        for (int i = 0; i < 3; i++) Run("tap PopupWatchAdsToPassLevel.WatchAds", "wait 0.5");
+        Run("wait 2");
+        Assert.Contains("[PopupWin]", Screen);
+        Assert.False(Game.isPlaying);
+
+        Run("tap PopupWin.Continue", "wait 3");
+        Assert.Contains("txtLevel = Level 2", Screen);
+        Assert.Contains("CoinBar/txtCoin = 120", Screen);
+        Assert.Equal(1, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_level);
+    }
+
+    [Fact]
     public void TheBotHuntsItemsAtTheChosenDifficulty()
     {
         PlayBot(BotDifficulty.Medium, 8);

@@ -30,7 +30,13 @@ public class ServiceTests : GameTest
         Run("tap HomeManager.SelectTab_Shop", "wait 1");
         Assert.Equal(0, ShownAds("INTER"));
 
-        Run("wait 30", "tap HomeManager.SelectTab_Skin", "wait 1", "tap HomeManager.SelectTab_Theme", "wait 1");
+        Run("wait 30", "tap ShopContent.ClaimCoinByAds", "wait 1", "pause", "resume", "wait 1");
+        Assert.Equal(0, ShownAds("APPOPEN"));
+        Run("wait 31", "pause", "resume", "wait 1");
+        Assert.Equal(1, ShownAds("APPOPEN"));
+        Assert.Contains(FirebaseAnalytics.LoggedEvents, e => e.Name == "ad_impression" && e.Parameters["ad_format"].Equals("APPOPEN"));
+
+        Run("wait 31", "tap HomeManager.SelectTab_Skin", "wait 1", "tap HomeManager.SelectTab_Theme", "wait 1");
         Assert.Equal(1, ShownAds("INTER"));
 
         AppStore.TestPays = true;

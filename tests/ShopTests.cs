@@ -102,6 +102,7 @@ public class ShopTests : GameTest
         Player.m_coin = price;
         Run(commands.Last(), "wait 1");
         Assert.Equal(0, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_coin);
+        Assert.Contains("CoinBar/txtCoin = 0", Screen);
     }
 
     [Theory]

@@ -46,6 +46,13 @@ namespace UnityEngine
             }
         }
 
+        // The app going to the background (true) and coming back (false): OnApplicationPause(bool) to every active script that defines it.
+        public static void ApplicationPause(bool pause)
+        {
+            foreach (var o in Engine.FindAll(typeof(Behaviour), false))
+                if (o is Behaviour b && b.live) Engine.Call(b, Engine.Msg(b.GetType()).ApplicationPause, pause);
+        }
+
         public static IEnumerable<GameObject> RootObjects()
         {
             foreach (var s in SceneManager.LoadedScenes(true))
@@ -96,7 +103,7 @@ namespace UnityEngine
         internal sealed class Messages
         {
             public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
-            public MethodInfo TriggerEnter, TriggerExit, TriggerStay, CollisionEnter, CollisionExit;
+            public MethodInfo TriggerEnter, TriggerExit, TriggerStay, CollisionEnter, CollisionExit, ApplicationPause;
             public int order; public bool updates;
         }
         static readonly Dictionary<Type, Messages> msgCache = new Dictionary<Type, Messages>();
@@ -110,6 +117,7 @@ namespace UnityEngine
                 TriggerEnter = Find(t, "OnTriggerEnter", typeof(Collider)), TriggerExit = Find(t, "OnTriggerExit", typeof(Collider)),
                 TriggerStay = Find(t, "OnTriggerStay", typeof(Collider)),
                 CollisionEnter = Find(t, "OnCollisionEnter", typeof(Collision)), CollisionExit = Find(t, "OnCollisionExit", typeof(Collision)),
+                ApplicationPause = Find(t, "OnApplicationPause", typeof(bool)),
                 order = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0
             };
             m.updates = m.Update != null || m.FixedUpdate != null || m.LateUpdate != null;

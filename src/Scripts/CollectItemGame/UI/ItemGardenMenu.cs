@@ -33,6 +33,7 @@ public class ItemGardenMenu : MonoBehaviour
             itemGardenData.dateTimeClaim = "";
             DataSaveManager.playerSaveData.listItemGardenData.Add(itemGardenData);
             DataSaveManager.SavePlayerData();
+            CoinManager.Instance.UpdateUICoin();
             gameObject.SetActive(false);
         }
         else

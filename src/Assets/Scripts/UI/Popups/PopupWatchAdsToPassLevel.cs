@@ -27,8 +27,7 @@ public class PopupWatchAdsToPassLevel : Popup
                     DataSaveManager.SavePlayerData();
                     OnHide();
                     Singleton<FirebaseEventManager>.Instance.Firebase_LogAdsReward("ToPassLevel_" + DataSaveManager.playerSaveData.m_WatchAdsToPassLevel.ToString());
-                    Singleton<MainCanvas>.Instance.popupWin.gameObject.SetActive(true);
-                    Singleton<MainCanvas>.Instance.popupWin.OpenPopup(0, 0, "00:00");
+                    Singleton<GameController>.Instance.WinGame();
                 }
                 UpdateUI();
             });

@@ -49,6 +49,7 @@ public class PopupBuyBooster : Popup
             FirebaseEventManager.Instance.Firebase_LogBuyBooster(typeItem.ToString(), "Coin");
             DataSaveManager.playerSaveData.m_coin -= this.m_Price;
             Claim();
+            CoinManager.Instance.UpdateUICoin();
             GameController.Instance.OnResume();
             OnHide();
             MainCanvas.Instance.popupGameplay.UpdateAmountBooster();
