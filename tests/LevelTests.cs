@@ -46,6 +46,15 @@ public class LevelTests : GameTest
         Assert.Contains("txtTimeLife = Full", Screen);
     }
 
+    // From the win popup of level 1: home shows level 2, its 20 coins paid, and the save holds the level.
+    void ContinueHomeAtLevelTwoWithItsCoinsPaid()
+    {
+        Run("tap PopupWin.Continue", "wait 3");
+        Assert.Contains("txtLevel = Level 2", Screen);
+        Assert.Contains("CoinBar/txtCoin = 120", Screen);
+        Assert.Equal(1, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_level);
+    }
+
     [Fact]
     public void AWonLevelShowsStarsPaysItsCoinsAtHomeAndAdvances()
     {
@@ -60,10 +69,7 @@ public class LevelTests : GameTest
         Assert.Equal(1, Player.m_starClaim);
         Assert.Contains(GameHost.Active(typeof(Animator)), a => ((Animator)a).CurrentState == "AnimPurrfect");
 
-        Run("tap PopupWin.Continue", "wait 3");
-        Assert.Contains("txtLevel = Level 2", Screen);
-        Assert.Contains("CoinBar/txtCoin = 120", Screen);
-        Assert.Equal(1, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_level);
+        ContinueHomeAtLevelTwoWithItsCoinsPaid();
     }
 
     [Fact]
@@ -76,10 +82,7 @@ public class LevelTests : GameTest
         Assert.Contains("[PopupWin]", Screen);
         Assert.False(Game.isPlaying);
 
-        Run("tap PopupWin.Continue", "wait 3");
-        Assert.Contains("txtLevel = Level 2", Screen);
-        Assert.Contains("CoinBar/txtCoin = 120", Screen);
-        Assert.Equal(1, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_level);
+        ContinueHomeAtLevelTwoWithItsCoinsPaid();
     }
 
     [Fact]
