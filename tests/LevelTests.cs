@@ -59,9 +59,10 @@ public class LevelTests : GameTest
     public void AWonLevelShowsStarsPaysItsCoinsAtHomeAndAdvances()
     {
         PlayLevel();
-        Run("move -1 0", "wait 0.5", "move 0 0", "wait 0.5");
-        Assert.Contains("Hole/sliderLevel = 3/5", Screen);
-        Assert.Contains("ItemTarget (1)/txtAmount = x4", Screen);
+        Run("move 0 -1", "wait 1.5", "move 0 0", "wait 0.5");
+        Assert.Contains("Hole/sliderLevel = 2/5", Screen);
+        Assert.Contains("ItemTarget (1)/txtAmount = x8", Screen);
+        Assert.Contains("ItemTarget (2)/txtAmount = x4", Screen);
 
         Run("wait 34");
         Assert.Contains("[PopupWin]", Screen);
@@ -70,6 +71,8 @@ public class LevelTests : GameTest
         Assert.Contains(GameHost.Active(typeof(Animator)), a => ((Animator)a).CurrentState == "AnimPurrfect");
 
         ContinueHomeAtLevelTwoWithItsCoinsPaid();
+        Run("tap HomeContent.Play", "wait 6");
+        Assert.Contains(GameHost.Active(typeof(ItemController)), i => ((ItemController)i).m_id == "Chair");
     }
 
     [Fact]
@@ -112,15 +115,29 @@ public class LevelTests : GameTest
     public void TheHoleSizesUpWhenItsExpReachesExpToUpSize()
     {
         PlayLevel();
-        Feed(Game.holeController, "Chair");
+        Feed(Game.holeController, "Burger");
         Run("wait 0.5");
         Assert.Contains("Hole/txtSize = Size 1", Screen);
-        Assert.Contains("Hole/sliderLevel = 4/5", Screen);
+        Assert.Contains("Hole/sliderLevel = 3/5", Screen);
 
-        Feed(Game.holeController, "Banana");
+        Feed(Game.holeController, "Donut");
         Run("wait 0.1");
         Assert.Contains("Hole/txtSize = Size 2", Screen);
         Assert.Contains("Hole/sliderLevel = 0/8", Screen);
+    }
+
+    [Fact]
+    public void TheMagnetPullsOnlyTheItemsWithinItsRadius()
+    {
+        PlayLevel();
+        var hole = Game.holeController.transform.position;
+        var items = GameHost.Active(typeof(ItemController)).Select(i => i.transform).ToList();
+        foreach (var item in items) item.position = new Vector3(0, 0.5f, -500);
+        items[0].position = hole + new Vector3(2.4f, 0.5f, 0);
+        items[1].position = hole + new Vector3(0, 0.5f, 10);
+        Run("tap PopupGameplay.Booster_Magnet", "wait 0.5");
+        Assert.True(items[0].position.x < hole.x + 2.3f);
+        Assert.Equal((hole.x, hole.z + 10), (items[1].position.x, items[1].position.z));
     }
 
     [Fact]
@@ -159,7 +176,7 @@ public class LevelTests : GameTest
         Run("wait 4");
         Feed(Game.holeController, Enumerable.Repeat("Banana", mine).ToArray());
         Run("wait 0.1");
-        Feed(Game.botController, Enumerable.Repeat("Burger", 5).Concat(Enumerable.Repeat("Cake", 4)).Take(bots).ToArray());
+        Feed(Game.botController, Enumerable.Repeat("Apple", 8).Concat(Enumerable.Repeat("Donut", 5)).Take(bots).ToArray());
         Run("wait 33");
         Assert.Contains($"txtScore = Your score: {mine * 10}", Screen);
         Assert.Contains($"txtBotScore = Bot score: {bots * 10}", Screen);
@@ -190,13 +207,14 @@ public class LevelTests : GameTest
 
     [Theory]
     [InlineData(2, -10, 2, "19:5")]
-    [InlineData(2, -61, 4, "29:5")]
+    [InlineData(2, -70, 4, "19:5")]
     [InlineData(3, -200, 5, "Full")]
-    public void LivesComeBackOneEveryHalfHourUpToFive(int lives, int minutesAgo, int after, string shown)
+    [InlineData(2, null, 2, "29:5")]
+    public void LivesComeBackOneEveryHalfHourUpToFive(int lives, int? minutesAgo, int after, string shown)
     {
         StartAtHome();
         Player.m_life = lives;
-        Player.m_dateTimebonusLife = DateTime.Now.AddMinutes(minutesAgo).ToString();
+        Player.m_dateTimebonusLife = minutesAgo == null ? "" : DateTime.Now.AddMinutes(minutesAgo.Value).ToString();
         Run("wait 0.1");
         Assert.Contains("txtTimeLife = " + shown, Screen);
         Assert.Equal(after, Player.m_life);

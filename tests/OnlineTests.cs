@@ -48,6 +48,16 @@ public class OnlineTests : GameTest
         Assert.Contains("input: Canvas/Lobby/roomPanel/roomInputField", Screen);
     }
 
+    [Fact]
+    public void TheLobbyConnectsToTheTypedAddressAndPort()
+    {
+        StartAtHome();
+        Run("type HomeOnMn.ipAddressInputField localhost", "type HomeOnMn.portInputField 7778", "click HomeOnMn.playBtn", "wait 1");
+        Assert.Contains("Lobby/notify = Disconnected from Server!", Screen);
+        Run("type HomeOnMn.portInputField 7777", "click HomeOnMn.playBtn", "wait 1");
+        Assert.Contains("Lobby/notify = Connected to Server!", Screen);
+    }
+
     [Theory]
     [InlineData("", "createRoomBtn", "Room name cannot be empty!")]
     [InlineData("ABCDEFGHIJKLMNOP", "joinRoomBtn", "Room name must be 15 characters or fewer!")]
@@ -74,12 +84,26 @@ public class OnlineTests : GameTest
         Run("wait 0.5");
         int peerScore = YourScore + peerAhead;
         var peer = Room1.holeObjects[GameHost.Peer];
-        peer.ServerClaimExp(peer.NetworkObject, peerScore, 1f);
+        GameControllerOn.Instance.UpdatePlayerScore(peer.Owner, peerScore);
         Run("wait 0.5");
         Assert.Contains($"txtEnemyScore = Enemy score: {peerScore}", Screen);
 
         Run("wait 30");
         Assert.Contains("txtResult = " + result, Screen);
+    }
+
+    [Fact]
+    public void TheMagnetPullsOnlyTheItemsWithinItsRadius()
+    {
+        Match();
+        var hole = Room1.holeObjects[InstanceFinder.ClientManager.Connection].transform.position;
+        var items = GameHost.Active(typeof(ItemControllerOn)).Select(i => i.transform).ToList();
+        foreach (var item in items) item.position = new Vector3(0, 0.5f, -500);
+        items[0].position = hole + new Vector3(2.4f, 0.5f, 0);
+        items[1].position = hole + new Vector3(0, 0.5f, 10);
+        Run("tap BoosterInGameCTL.Booster_Magnet", "wait 0.5");
+        Assert.True(items[0].position.x < hole.x + 2.3f);
+        Assert.Equal((hole.x, hole.z + 10), (items[1].position.x, items[1].position.z));
     }
 
     [Fact]

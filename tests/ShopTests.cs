@@ -78,6 +78,14 @@ public class ShopTests : GameTest
         Assert.Equal(50, Player.m_coin);
         Assert.Equal("Garden_1", ES3.Load<PlayerSaveData>("PlayerSaveData", null).listItemGardenData.Single().id);
         Assert.DoesNotContain("txtName = Tree", Screen);
+
+        GameHost.Setup(DataDir);
+        Run("wait 5", "tap HomeManager.SelectTab_Achievement", "wait 1");
+        Assert.Single(GameHost.Find<GardenContent>().itemGardens);
+        Assert.Contains("TF_ListLevelItem/ItemGarden(Clone)/txtAmountCoin = +20", Screen);
+        Run("tap ItemGarden.ClaimCoin", "wait 1");
+        Assert.Equal(70, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_coin);
+        Assert.Contains("CoinBar/txtCoin = 70", Screen);
     }
 
     [Theory]

@@ -22,4 +22,12 @@ public class StartTests : GameTest
         Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), daily.Today_DateClaim);
         Assert.Equal(7, daily.ListToday_QuestTreasure.Count);
     }
+
+    [Fact]
+    public void TappingACoroutineMethodStartsIt()
+    {
+        StartAtHome();
+        Run("tap CanvasLoading.OpenLoadingHome");
+        Assert.True(((UnityEngine.GameObject)Wire.Get(GameHost.Find<CanvasLoading>(), "GO_PopupLoadingHome")).activeSelf);
+    }
 }

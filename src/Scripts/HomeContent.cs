@@ -348,7 +348,7 @@ public class HomeContent : MonoBehaviour
                 DataSaveManager.SavePlayerData();
 
 
-                txtTimeLife.text = DataSaveManager.playerSaveData.m_life.ToString();
+                UpdateUILife();
 
                 GO_InfinitiLife.SetActive(false);
                 txtAmountLife.gameObject.SetActive(true);
@@ -368,7 +368,8 @@ public class HomeContent : MonoBehaviour
                 //tinh life bonus//
                 if (timeLeft <= TimeSpan.Zero)
                 {
-                    DateTime storedTime = DateTime.Parse(DataSaveManager.playerSaveData.m_dateTimebonusLife);
+                    if (!DateTime.TryParse(DataSaveManager.playerSaveData.m_dateTimebonusLife, out DateTime storedTime))
+                        DataSaveManager.playerSaveData.m_dateTimebonusLife = (storedTime = DateTime.Now).ToString();
                     TimeSpan elapsedTime = DateTime.Now - storedTime;
 
                     float timeRefillLife = 30 * 60;
@@ -381,7 +382,7 @@ public class HomeContent : MonoBehaviour
 
                         //save time//
                         DataSaveManager.playerSaveData.m_life = index;
-                        DataSaveManager.playerSaveData.m_dateTimebonusLife = DateTime.Now.ToString();
+                        DataSaveManager.playerSaveData.m_dateTimebonusLife = storedTime.AddSeconds(life * timeRefillLife).ToString();
                         DataSaveManager.SavePlayerData();
 
 

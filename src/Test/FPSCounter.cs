@@ -7,7 +7,7 @@ public class TestingFPS : MonoBehaviour
  
     private float deltaTime;
 
-    void FixedUpdate()
+    void Update()
     {
         deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
 

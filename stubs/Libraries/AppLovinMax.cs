@@ -1,4 +1,4 @@
-// Stand-in for the AppLovin MAX Unity SDK as it runs in the editor (MaxSdkUnityEditor): initializing fires
+// Stand-in for the AppLovin MAX Unity SDK (MaxSdk, here always its editor form MaxSdkUnityEditor): initializing fires
 // the initialized event; loading an ad unit makes it ready and fires its loaded event on the next frame;
 // showing a ready ad fires displayed, revenue paid, reward (rewarded ads) and hidden on the next frame, after
 // which the ad unit must be loaded again. Shown ads are kept in MaxSdkUnityEditor.ShownAds.
@@ -140,6 +140,8 @@ public class MaxSdkUnityEditor : MaxSdkBase
     public static void ShowMRec(string adUnitIdentifier) => ShowView(adUnitIdentifier, MaxSdkCallbacks.MRec);
     public static void HideMRec(string adUnitIdentifier) => showingViews.Remove(adUnitIdentifier);
 }
+
+public class MaxSdk : MaxSdkUnityEditor { }
 
 public static class MaxSdkCallbacks
 {

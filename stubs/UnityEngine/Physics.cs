@@ -132,18 +132,9 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
     }
 
-    public struct RaycastHit
-    {
-        public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
-    }
-
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
+        public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers { get; set; } = true;
 
@@ -218,18 +209,6 @@ namespace UnityEngine
         {
             var l = new List<Collider>();
             foreach (var c in colliders.ToArray()) if (Query(c, layerMask, q) && (c.ClosestPoint(position) - position).magnitude <= radius) l.Add(c);
-            return l.ToArray();
-        }
-
-        // The colliders on the mask that lie within the radius of the origin (the sweep itself is not traced).
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-        {
-            var l = new List<RaycastHit>();
-            foreach (var c in OverlapSphere(origin, radius, layerMask, q))
-            {
-                var p = c.ClosestPoint(origin);
-                l.Add(new RaycastHit { collider = c, point = p, distance = 0, normal = (origin - p).normalized });
-            }
             return l.ToArray();
         }
     }

@@ -111,6 +111,7 @@ public class HoleControllerOn : NetworkBehaviour
 
         sliderLevel.value = 0;
 
+        NetworkManager.ClientManager.OnClientConnectionState -= HandleClientConnectionState;
         NetworkManager.ClientManager.OnClientConnectionState += HandleClientConnectionState;
         arrow.SetActive(IsOwner);
         yield return new WaitForSeconds(0.5f);
@@ -126,7 +127,7 @@ public class HoleControllerOn : NetworkBehaviour
 
     private void HandleClientConnectionState(ClientConnectionStateArgs args)
     {
-        if (args.ConnectionState == LocalConnectionState.Starting)
+        if (args.ConnectionState == LocalConnectionState.Stopped)
         {
             DisConnect();
         }
@@ -312,8 +313,7 @@ public class HoleControllerOn : NetworkBehaviour
             if (TimeUntilReset(dateTimeStart_Magnet, 8f) > TimeSpan.Zero)
             {
                 BoosterInGameCTL.Instance.UpdateSlider(TimeUntilReset(dateTimeStart_Magnet, 8f), TypeItem.BOOSTER_MAGNET);
-                RaycastHit[] listCollision = Physics.SphereCastAll(transform.position, radius, Vector3.forward,
-                    Mathf.Infinity, layerItem);
+                Collider[] listCollision = Physics.OverlapSphere(transform.position, radius, layerItem);
 
                 // Prepare lists to store server-side updates to send to clients
                 List<NetworkObject> networkObjectsList = new List<NetworkObject>();
@@ -768,12 +768,13 @@ public class HoleControllerOn : NetworkBehaviour
     }
 
     [ServerRpc(RequireOwnership = true)]
-    public void ServerClaimExp(NetworkObject playerIdentity, int expBonus, float scale)
+    public void ServerClaimExp(NetworkObject playerIdentity, ItemControllerOn item, float scale)
     {
-        if (!playerIdentity.TryGetComponent<HoleControllerOn>(out var holeControllerOn))
+        if (playerIdentity != NetworkObject || item == null || !playerIdentity.TryGetComponent<HoleControllerOn>(out var holeControllerOn))
         {
             return;
         }
+        int expBonus = item.m_expBonus;
 
         holeControllerOn.m_currentExp += expBonus;
         
@@ -860,7 +861,7 @@ public class HoleControllerOn : NetworkBehaviour
     {
         ItemControllerOn item = other.GetComponent<ItemControllerOn>();
         if (!IsOwner || item == null) return;
-        ServerClaimExp(NetworkObject, item.m_expBonus, m_scale);
+        ServerClaimExp(NetworkObject, item, m_scale);
         ServerClaimExp();
         item.ClaimAndDestroy();
     }

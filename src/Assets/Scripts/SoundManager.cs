@@ -84,7 +84,7 @@ public class SoundManager : Singleton<SoundManager>
     public void PlayDollySound(SoundType soundType)
     {
         var audioClip = GetAudioClip(soundType);
-        if (!soundSource.isPlaying)
+        if (DataSaveManager.configSetting.isOnSound && !soundSource.isPlaying)
         {
             soundSource.clip = audioClip;
             soundSource.Play();

@@ -57,6 +57,7 @@ public class CSVItemGarden
     public int LEVEL_UNLOCK;
     public string NAME_ITEM;
     public string IMG_URL;
+    public int COIN_BONUS;
 }
 
 public class CSVGift

@@ -255,6 +255,7 @@ public class GameControllerOn : NetworkBehaviour
         }
 
         isGameStarted = false;
+        isTimerRunning = false;
         SetGameStart(false);
 
         // Tạo danh sách PlayerScore từ playerScores

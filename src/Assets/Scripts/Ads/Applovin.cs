@@ -40,8 +40,8 @@ namespace PelreNo
                 InitializeMRecAds(AdditionAdsType.General);
             };
             string sdkKey  = "YOUR_APPLOVIN_SDK_KEY";
-            MaxSdkUnityEditor.SetSdkKey(sdkKey);
-            MaxSdkUnityEditor.InitializeSdk();
+            MaxSdk.SetSdkKey(sdkKey);
+            MaxSdk.InitializeSdk();
         }
         
         string GetIdAds(AdsType adsType, AdditionAdsType additionAdsType = AdditionAdsType.General)
@@ -92,7 +92,7 @@ namespace PelreNo
                        
                         Debug.Log("Banner ad revenue paid");
                         double revenue = adInfo.Revenue;
-                        string countryCode = MaxSdkUnityEditor.GetSdkConfiguration().CountryCode;
+                        string countryCode = MaxSdk.GetSdkConfiguration().CountryCode;
                         string networkName = adInfo.NetworkName;
                         string adUnitIdentifier = adInfo.AdUnitIdentifier;
                         string placement = adInfo.Placement;
@@ -103,12 +103,12 @@ namespace PelreNo
                 };
                
                 // Banners are automatically sized to 320x50 on phones and 728x90 on tablets
-                MaxSdkUnityEditor.CreateBanner(GetIdAds(AdsType.Banner, additionType), MaxSdkBase.BannerPosition.BottomCenter);
+                MaxSdk.CreateBanner(GetIdAds(AdsType.Banner, additionType), MaxSdkBase.BannerPosition.BottomCenter);
 
                 // Set background or background color for banners to be fully functional
                 
-                MaxSdkUnityEditor.SetBannerExtraParameter(GetIdAds(AdsType.Banner,additionType), "adaptive_banner", "true");
-                MaxSdkUnityEditor.SetBannerBackgroundColor(GetIdAds(AdsType.Banner, additionType), Color.black);
+                MaxSdk.SetBannerExtraParameter(GetIdAds(AdsType.Banner,additionType), "adaptive_banner", "true");
+                MaxSdk.SetBannerBackgroundColor(GetIdAds(AdsType.Banner, additionType), Color.black);
             }
             isBannerRequested = true;
         }
@@ -153,7 +153,7 @@ namespace PelreNo
                     
                     if (id.Equals(GetIdAds(AdsType.Interstitial, additionType)))
                     {
-                        
+                        callbackInterstitialClose?.Invoke();
                         LoadInterstitial(additionType);
                     }
                    
@@ -177,7 +177,7 @@ namespace PelreNo
                        
                         Debug.Log("Interstitial revenue paid");
                         double revenue = adInfo.Revenue;
-                        string countryCode = MaxSdkUnityEditor.GetSdkConfiguration().CountryCode;
+                        string countryCode = MaxSdk.GetSdkConfiguration().CountryCode;
                      string networkName = adInfo.NetworkName;
                         string adUnitIdentifier = adInfo.AdUnitIdentifier;
                         string placement = adInfo.Placement;
@@ -192,7 +192,7 @@ namespace PelreNo
                 };
             }
             // Load the first interstitial
-            MaxSdkUnityEditor.LoadInterstitial(GetIdAds(AdsType.Interstitial, additionType));
+            MaxSdk.LoadInterstitial(GetIdAds(AdsType.Interstitial, additionType));
         }
 #endregion
         #region Rewardvideo
@@ -288,7 +288,7 @@ namespace PelreNo
                     {
                         Debug.Log("Rewarded ad revenue paid");
                         double revenue = adInfo.Revenue;
-                        string countryCode = MaxSdkUnityEditor.GetSdkConfiguration().CountryCode;
+                        string countryCode = MaxSdk.GetSdkConfiguration().CountryCode;
                         string networkName = adInfo.NetworkName;
                         string adUnitIdentifier = adInfo.AdUnitIdentifier;
                         string placement = adInfo.Placement;
@@ -299,7 +299,7 @@ namespace PelreNo
             }
 
             // Load the first rewarded ad
-            MaxSdkUnityEditor.LoadRewardedAd(GetIdAds(AdsType.RewardVideo,additionType));
+            MaxSdk.LoadRewardedAd(GetIdAds(AdsType.RewardVideo,additionType));
         }
 
         #endregion
@@ -328,12 +328,12 @@ namespace PelreNo
         }
         public override void ShowBanner(AdditionAdsType additionType)
         {
-            MaxSdkUnityEditor.ShowBanner(GetIdAds(AdsType.Banner, additionType));
+            MaxSdk.ShowBanner(GetIdAds(AdsType.Banner, additionType));
         }
         public override void HideBanner(AdditionAdsType additionType)
         {
             base.HideBanner(additionType);
-            MaxSdkUnityEditor.HideBanner(GetIdAds(AdsType.Banner, additionType));
+            MaxSdk.HideBanner(GetIdAds(AdsType.Banner, additionType));
         }
        
         public override void ShowInterstitial(AdditionAdsType additionType, Action callbackInterClose)
@@ -341,17 +341,17 @@ namespace PelreNo
             if (Time.time - AdsManager.instance.lastTimeShowInter < FirebaseRemoteConfigManager.Instance.allConfigData.inter_delay)
                 return;
             base.ShowInterstitial(additionType, callbackInterClose);
-            if (MaxSdkUnityEditor.IsInterstitialReady(GetIdAds(AdsType.Interstitial, additionType)))
+            if (MaxSdk.IsInterstitialReady(GetIdAds(AdsType.Interstitial, additionType)))
             {
                 AdsManager.instance.causeLeaveGame = CauseLeaveGame.ShowAds;
                 AdsManager.instance.lastTimeShowInter =  Time.time;
-                MaxSdkUnityEditor.ShowInterstitial(GetIdAds(AdsType.Interstitial, additionType));
+                MaxSdk.ShowInterstitial(GetIdAds(AdsType.Interstitial, additionType));
             }
            
         }
         public override bool IsCheckAdsInterAvaible(AdditionAdsType additionType)
         {
-            if (Time.time - AdsManager.instance.lastTimeShowInter > FirebaseRemoteConfigManager.Instance.allConfigData.inter_delay && MaxSdkUnityEditor.IsInterstitialReady(GetIdAds(AdsType.Interstitial, additionType)))
+            if (Time.time - AdsManager.instance.lastTimeShowInter > FirebaseRemoteConfigManager.Instance.allConfigData.inter_delay && MaxSdk.IsInterstitialReady(GetIdAds(AdsType.Interstitial, additionType)))
             {
                 return true;
             }
@@ -362,7 +362,7 @@ namespace PelreNo
         }
         public override bool IsRewardVideoCanShow(AdditionAdsType additionType)
         {
-            if (MaxSdkUnityEditor.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo, additionType)))
+            if (MaxSdk.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo, additionType)))
             {
                 return true;
             }
@@ -375,11 +375,11 @@ namespace PelreNo
         {
             if (Time.time - AdsManager.instance.lastTimeShowReward < 0)
                 return;
-            if (MaxSdkUnityEditor.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo,additionType)))
+            if (MaxSdk.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo,additionType)))
             {
                 base.ShowRewardvideo(additionType, callbackrewardDone);
                 AdsManager.instance.causeLeaveGame = CauseLeaveGame.ShowAds;
-                MaxSdkUnityEditor.ShowRewardedAd(GetIdAds(AdsType.RewardVideo, additionType));
+                MaxSdk.ShowRewardedAd(GetIdAds(AdsType.RewardVideo, additionType));
                 AdsManager.instance.lastTimeShowReward = Time.time;
             }
           
@@ -396,11 +396,11 @@ namespace PelreNo
 
         public override bool IsInterstitialLoaded(AdditionAdsType additionType)
         {
-            return MaxSdkUnityEditor.IsInterstitialReady(GetIdAds(AdsType.Interstitial,additionType));
+            return MaxSdk.IsInterstitialReady(GetIdAds(AdsType.Interstitial,additionType));
         }
         public override bool IsRewardVideoLoaded(AdditionAdsType additionType)
         {
-            return MaxSdkUnityEditor.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo, additionType));
+            return MaxSdk.IsRewardedAdReady(GetIdAds(AdsType.RewardVideo, additionType));
         }
 
         
@@ -414,19 +414,19 @@ namespace PelreNo
         
         private void LoadRewardedAd(AdditionAdsType additionType)
         {
-            MaxSdkUnityEditor.LoadRewardedAd(GetIdAds(AdsType.RewardVideo, additionType));
+            MaxSdk.LoadRewardedAd(GetIdAds(AdsType.RewardVideo, additionType));
         }
         
         private void LoadInterstitial(AdditionAdsType additionType)
         {
-            MaxSdkUnityEditor.LoadInterstitial(GetIdAds(AdsType.Interstitial, additionType));
+            MaxSdk.LoadInterstitial(GetIdAds(AdsType.Interstitial, additionType));
         }
         
         private void InitializeOpenapp(AdditionAdsType additionType)
         {
             MaxSdkCallbacks.AppOpen.OnAdHiddenEvent += (id, info) =>
             {
-                MaxSdkUnityEditor.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, AdditionAdsType.General));
+                MaxSdk.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, AdditionAdsType.General));
             };
             MaxSdkCallbacks.AppOpen.OnAdRevenuePaidEvent += (id, adInfo) =>
             {
@@ -434,7 +434,7 @@ namespace PelreNo
                 {
                     Debug.Log("Open ad revenue paid");
                     double revenue = adInfo.Revenue;
-                    string countryCode = MaxSdkUnityEditor.GetSdkConfiguration().CountryCode;
+                    string countryCode = MaxSdk.GetSdkConfiguration().CountryCode;
                     string networkName = adInfo.NetworkName;
                     string adUnitIdentifier = adInfo.AdUnitIdentifier;
                     string placement = adInfo.Placement;
@@ -443,11 +443,11 @@ namespace PelreNo
                     
                 }
             };
-            MaxSdkUnityEditor.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, AdditionAdsType.General));
+            MaxSdk.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, AdditionAdsType.General));
         }
         public override bool IsOpenAppLoaded(AdditionAdsType additionType)
         {
-            return MaxSdkUnityEditor.IsAppOpenAdReady(GetIdAds(AdsType.OpenAd, additionType));
+            return MaxSdk.IsAppOpenAdReady(GetIdAds(AdsType.OpenAd, additionType));
         }
         
        
@@ -456,15 +456,15 @@ namespace PelreNo
             if (Time.time - AdsManager.instance.lastTimeShowInter < FirebaseRemoteConfigManager.Instance.allConfigData.inter_delay || !AdsManager.instance.issCanShowOpenAds)
                 return;
             base.ShowOpenAd(additionType);
-            if (MaxSdkUnityEditor.IsAppOpenAdReady(GetIdAds(AdsType.OpenAd, additionType)))
+            if (MaxSdk.IsAppOpenAdReady(GetIdAds(AdsType.OpenAd, additionType)))
             {
                 AdsManager.instance.causeLeaveGame = CauseLeaveGame.ShowAds;
-                MaxSdkUnityEditor.ShowAppOpenAd(GetIdAds(AdsType.OpenAd, additionType));
+                MaxSdk.ShowAppOpenAd(GetIdAds(AdsType.OpenAd, additionType));
                 AdsManager.instance.lastTimeShowInter = Time.time;
             }
             else
             {
-                MaxSdkUnityEditor.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, additionType));
+                MaxSdk.LoadAppOpenAd(GetIdAds(AdsType.OpenAd, additionType));
             }
         }
         #region MREC
@@ -507,7 +507,7 @@ namespace PelreNo
                     
                     Debug.Log("MRec ad revenue paid");
                     double revenue = adInfo.Revenue;
-                    string countryCode = MaxSdkUnityEditor.GetSdkConfiguration().CountryCode;
+                    string countryCode = MaxSdk.GetSdkConfiguration().CountryCode;
                     string networkName = adInfo.NetworkName;
                     string adUnitIdentifier = adInfo.AdUnitIdentifier;
                     string placement = adInfo.Placement;
@@ -519,21 +519,21 @@ namespace PelreNo
             };
             
             // MRECs are sized to 300x250 on phones and tablets
-            MaxSdkUnityEditor.CreateMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General), MaxSdkBase.AdViewPosition.BottomCenter);
+            MaxSdk.CreateMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General), MaxSdkBase.AdViewPosition.BottomCenter);
             
             isMrecRequested = true;
         }
 
         public override void ShowMrec(AdditionAdsType additionType)
         {
-            MaxSdkUnityEditor.ShowMRec(GetIdAds(AdsType.Mrec, additionType));
+            MaxSdk.ShowMRec(GetIdAds(AdsType.Mrec, additionType));
            
         }
 
         public override void HideMrec(AdditionAdsType additionType)
         {
             base.HideMrec(additionType);
-            MaxSdkUnityEditor.HideMRec(GetIdAds(AdsType.Mrec, additionType));
+            MaxSdk.HideMRec(GetIdAds(AdsType.Mrec, additionType));
            
         }
 
@@ -541,12 +541,12 @@ namespace PelreNo
         {
             if ( !isMRecShowing )
             {
-                MaxSdkUnityEditor.ShowMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General));
+                MaxSdk.ShowMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General));
             }
             else
             {
                 
-                MaxSdkUnityEditor.HideMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General));
+                MaxSdk.HideMRec(GetIdAds(AdsType.Mrec, AdditionAdsType.General));
             }
 
             isMRecShowing = !isMRecShowing;

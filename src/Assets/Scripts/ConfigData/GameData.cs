@@ -193,7 +193,7 @@ public class GameData : Singleton<GameData>
                     {
                         while(listReplay.Contains(cSVQuestDatas[randomIndex].NameTypeQuest))
                         {
-                            randomIndex = Random.Range(0, cSVQuestDatas.Length);
+                            randomIndex = Random.Range(2, cSVQuestDatas.Length);
                         }
                     }
                 }

@@ -73,7 +73,7 @@ public class ObjectPoolingManager : MonoBehaviour
                 continue;
             }
 
-            progress = (float)i / m_OnlineItemPrefabs.Length;
+            progress = (float)(i + 1) / m_OnlineItemPrefabs.Length;
         }
         
         yield return new WaitForSeconds(0.5f);

@@ -67,6 +67,8 @@ public class PopupOutOfTime : Popup
     }
     private void UpdateUI()
     {
+        for (int i = TF_ContentTargetItem.childCount - 1; i >= 0; i--)
+            if (TF_ContentTargetItem.GetChild(i).gameObject.activeSelf) ObjectPoolingManager.Instance.DespawnPool(TF_ContentTargetItem.GetChild(i).gameObject);
         for (int i = 0; i < Singleton<MainCanvas>.Instance.popupGameplay.itemTargets.Count; i++)
         {
             ItemTargetEndGame itemTargetEndGame = ObjectPoolingManager.Instance.SpawnPooling(Prefab_ItemTarget.name, transform.position).GetComponent<ItemTargetEndGame>();

@@ -45,10 +45,12 @@ public class ItemGarden : MonoBehaviour
     public void ClaimCoin()
     {
         DataSaveManager.playerSaveData.listItemGardenData[index].dateTimeClaim = DateTime.UtcNow.ToString();
+        DataSaveManager.playerSaveData.m_coin += m_coinBonus;
         DataSaveManager.SavePlayerData();
         isCanClaim = false;
         GO_ClaimCoin.SetActive(false);
         GO_TimeToClaim.SetActive(true);
+        CoinManager.Instance.UpdateUICoin();
     }
     private TimeSpan TimeUntilReset(float time)
     {

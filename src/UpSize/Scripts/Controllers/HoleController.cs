@@ -235,6 +235,7 @@ public class HoleController : MonoBehaviour
                 listItemTF.Add(item);
             }
         }
+        if (agent) agent.speed = m_speed * multiplierSpeed;
     }
 
     private void UpdateBotTarget()
@@ -473,7 +474,7 @@ public class HoleController : MonoBehaviour
     {
         if (isMagnet)
         {
-            float radius = 2f * m_scale; // Bán kính Raycast
+            float radius = 2f * m_scale; // Bán kính hút
             float attractionSpeed = 4f; // Tốc độ hút
             float stopDistance = 2;
 
@@ -482,8 +483,8 @@ public class HoleController : MonoBehaviour
             {
                 Singleton<MainCanvas>.Instance.popupGameplay.UpdateSlider(2, TimeUntilReset(dateTimeStart_Magnet, 8));
 
-                // Raycast để tìm object trong vùng hút
-                RaycastHit[] hits = Physics.SphereCastAll(transform.position, radius, Vector3.forward, Mathf.Infinity, layerItem);
+                // Tìm object trong vùng hút
+                Collider[] hits = Physics.OverlapSphere(transform.position, radius, layerItem);
                 foreach (var hit in hits)
                 {
                     Transform itemTransform = hit.transform;

@@ -24,14 +24,13 @@ public class PlayerNetwork : NetworkBehaviour
     [ServerRpc(RequireOwnership = true)]
     public void SetRoomIdServerRpc(string roomId)
     {
-        this.roomId = roomId;
-        TargetSetRoomId(base.Owner, roomId);
-
         if (CheckRoomExists(roomId))
         {
             TargetRoomExist(base.Owner);
             return;
         }
+        this.roomId = roomId;
+        TargetSetRoomId(base.Owner, roomId);
         CreateRoom(roomId);
         TargetCreateRoomComplete(base.Owner);
     }

@@ -58,7 +58,7 @@ public class UIRender : MonoBehaviour
         btnRetry.interactable = true;
         txtResult.text = isDraw ? "Draw" : (isWinner ? "You Win!" : "You Lose");
 
-        if (Singleton<SoundManager>.Instance)
+        if (Singleton<SoundManager>.Instance && !isDraw)
         {
             Singleton<SoundManager>.Instance.PlaySoundOneShotButton(isWinner ? SoundType.UI_Win : SoundType.UI_Lose);
         }

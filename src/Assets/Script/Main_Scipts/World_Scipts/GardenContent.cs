@@ -25,6 +25,10 @@ public class GardenContent : MonoBehaviour
             else
             {
                 ItemGarden item = Instantiate(GO_ItemGarden, this.transform).GetComponent<ItemGarden>();
+                item.gameObject.transform.SetParent(TF_ListLevelItem);
+                item.gameObject.transform.localScale = Vector3.one;
+                item.Init(_CSVItemGarden.ID, Resources.Load<Sprite>(_CSVItemGarden.IMG_URL), _CSVItemGarden.COIN_BONUS, DataSaveManager.playerSaveData.listItemGardenData.Find(x => x.id == _CSVItemGarden.ID).dateTimeClaim);
+                itemGardens.Add(item);
             }
         }
     }

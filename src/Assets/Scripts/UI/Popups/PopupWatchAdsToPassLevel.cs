@@ -23,10 +23,10 @@ public class PopupWatchAdsToPassLevel : Popup
                 DataSaveManager.SavePlayerData();
                 if (DataSaveManager.playerSaveData.m_WatchAdsToPassLevel >= 3) 
                 {
+                    Singleton<FirebaseEventManager>.Instance.Firebase_LogAdsReward("ToPassLevel_" + DataSaveManager.playerSaveData.m_WatchAdsToPassLevel.ToString());
                     DataSaveManager.playerSaveData.m_WatchAdsToPassLevel = 0;
                     DataSaveManager.SavePlayerData();
                     OnHide();
-                    Singleton<FirebaseEventManager>.Instance.Firebase_LogAdsReward("ToPassLevel_" + DataSaveManager.playerSaveData.m_WatchAdsToPassLevel.ToString());
                     Singleton<GameController>.Instance.WinGame();
                 }
                 UpdateUI();

@@ -43,6 +43,7 @@ public class CountdownTimer
         {
             float pausedDuration = Time.realtimeSinceStartup - pausedAtRealtime;
             startRealtime += pausedDuration;
+            startDateTime = startDateTime.AddSeconds(pausedDuration);
             isPaused = false;
         }
     }

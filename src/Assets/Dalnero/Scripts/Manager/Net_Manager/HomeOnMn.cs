@@ -93,8 +93,8 @@ public class HomeOnMn : MonoBehaviour
     private void OnPlayButtonClicked()
     {
         Transport transport = InstanceFinder.NetworkManager.TransportManager.Transport;
-        transport.SetClientAddress(ipAddress);
-        transport.SetPort(port);
+        transport.SetClientAddress(string.IsNullOrWhiteSpace(ipAddressInputField.text) ? ipAddress : ipAddressInputField.text.Trim());
+        transport.SetPort(ushort.TryParse(portInputField.text, out ushort typedPort) ? typedPort : port);
         InstanceFinder.ClientManager.StartConnection();
         SetNotifyText("Connecting...");
     }

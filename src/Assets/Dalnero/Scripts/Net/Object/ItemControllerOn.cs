@@ -64,7 +64,7 @@ public class ItemControllerOn : NetworkBehaviour
         }
     }
 
-    [ObserversRpc]
+    [ObserversRpc(RunLocally = true)]
     public virtual void Init(Vector3 scl, int exp, Vector3 eulers, int index = -1, string roomName = "")
     {
         transform.localScale = scl;

@@ -211,7 +211,7 @@ public class ShopContent : MonoBehaviour
                     FirebaseEventManager.Instance.Firebase_LogAdsReward("ClaimCoin_Shop");
                 
                     DataSaveManager.dailyRewardSaveData.m_claimCoinFreeToday++;
-                    DataSaveManager.SavePlayerData();
+                    DataSaveManager.SaveDailyRewardData();
             
                     DataSaveManager.playerSaveData.m_coin += 100;
                     DataSaveManager.SavePlayerData();

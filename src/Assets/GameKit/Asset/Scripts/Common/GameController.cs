@@ -45,7 +45,7 @@ public class GameController : Singleton<GameController>
 
     IEnumerator InitGrid()
     {
-        Singleton<GameData>.Instance.m_currentLevel = 1;
+        Singleton<GameData>.Instance.m_currentLevel = Singleton<GameData>.Instance.GetLevel();
 
         string mapKey = Singleton<GameData>.Instance.cSVLevelData[Singleton<GameData>.Instance.m_currentLevel].URLMap;
         AsyncOperationHandle<TextAsset> mapHandle = Addressables.LoadAssetAsync<TextAsset>(mapKey);
@@ -54,6 +54,7 @@ public class GameController : Singleton<GameController>
         if (mapHandle.Status != AsyncOperationStatus.Succeeded)
         {
             Debug.LogError("[Addressables] Load map JSON failed: " + mapKey);
+            Addressables.Release(mapHandle);
             yield break;
         }
 
@@ -85,6 +86,7 @@ public class GameController : Singleton<GameController>
         if (levelHandle.Status != AsyncOperationStatus.Succeeded)
         {
             Debug.LogError("[Addressables] Load level JSON failed: " + levelKey);
+            Addressables.Release(levelHandle);
             yield break;
         }
 

@@ -29,7 +29,7 @@ public class OffScreenIndicator : MonoBehaviour
 
     public void CheckListIndicator()
     {
-        for (int i = 0; i < ListIndicator.Count; i++)
+        for (int i = ListIndicator.Count - 1; i >= 0; i--)
             UpdateIndicator(i);
     }
 

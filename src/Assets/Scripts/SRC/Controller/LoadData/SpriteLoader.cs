@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public static class SpriteLoader
 {
-    // Loads the sprite at that address and sets it on the image (if the image still exists then)
+    // Loads the sprite at that address and sets it on the image (if the image still exists then; else the load is released)
     public static async UniTask LoadSpriteAsync(string key, Image image)
     {
         if (string.IsNullOrEmpty(key) || image == null)
@@ -20,12 +20,17 @@ public static class SpriteLoader
         if (handle.Status != AsyncOperationStatus.Succeeded || handle.Result == null)
         {
             Debug.LogWarning("[Addressables] Load sprite failed: " + key);
+            Addressables.Release(handle);
             return;
         }
 
         if (image != null)
         {
             image.sprite = handle.Result;
+        }
+        else
+        {
+            Addressables.Release(handle);
         }
     }
 }

@@ -6,6 +6,7 @@ public class PopupIAP_BeginnerPack : Popup
 {
     [SerializeField] private UnityEngine.UI.Text txtPrice;
     [SerializeField] private TextMeshProUGUI txtNoThanks;
+    private Tween tweenNoThanks;
     public override void OnEnable()
     {
         base.OnEnable();
@@ -14,7 +15,8 @@ public class PopupIAP_BeginnerPack : Popup
         txtPrice.text = Purchaser.instance.GetPriceText(Purchaser.instance.beginner_pack);
         txtNoThanks.gameObject.SetActive(false);
         txtNoThanks.GetComponent<UnityEngine.UI.Button>().interactable = false;
-        DOVirtual.DelayedCall(2, () =>
+        tweenNoThanks?.Kill();
+        tweenNoThanks = DOVirtual.DelayedCall(2, () =>
         {
             txtNoThanks.gameObject.SetActive(true);
             txtNoThanks.DOFade(1, 1).From(0).OnComplete(() => { txtNoThanks.GetComponent<UnityEngine.UI.Button>().interactable = true; });
