@@ -2,6 +2,8 @@
 // and the typed commands run as `dotnet run --project host` runs them, with the frame loop unpaced.
 using System;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -31,6 +33,19 @@ public abstract class GameTest : IDisposable
     {
         DataSaveManager.playerSaveData.isDiffFirstSession = true;
         Run("wait 5");
+    }
+
+    // Clears the items away but one just inside the magnet's radius and one far ahead on +z, uses the magnet, and
+    // checks that it pulls the first and leaves the second where it lies.
+    protected void MagnetPullsTheNearItemAndLeavesTheFarOne(Vector3 hole, Type itemType, string useMagnet)
+    {
+        var items = GameHost.Active(itemType).Select(i => i.transform).ToList();
+        foreach (var item in items) item.position = new Vector3(0, 0.5f, -500);
+        items[0].position = hole + new Vector3(2.4f, 0.5f, 0);
+        items[1].position = hole + new Vector3(0, 0.5f, 10);
+        Run(useMagnet, "wait 0.5");
+        Assert.True(items[0].position.x < hole.x + 2.3f);
+        Assert.Equal((hole.x, hole.z + 10), (items[1].position.x, items[1].position.z));
     }
 
     public void Dispose()

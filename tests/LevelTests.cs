@@ -130,14 +130,7 @@ public class LevelTests : GameTest
     public void TheMagnetPullsOnlyTheItemsWithinItsRadius()
     {
         PlayLevel();
-        var hole = Game.holeController.transform.position;
-        var items = GameHost.Active(typeof(ItemController)).Select(i => i.transform).ToList();
-        foreach (var item in items) item.position = new Vector3(0, 0.5f, -500);
-        items[0].position = hole + new Vector3(2.4f, 0.5f, 0);
-        items[1].position = hole + new Vector3(0, 0.5f, 10);
-        Run("tap PopupGameplay.Booster_Magnet", "wait 0.5");
-        Assert.True(items[0].position.x < hole.x + 2.3f);
-        Assert.Equal((hole.x, hole.z + 10), (items[1].position.x, items[1].position.z));
+        MagnetPullsTheNearItemAndLeavesTheFarOne(Game.holeController.transform.position, typeof(ItemController), "tap PopupGameplay.Booster_Magnet");
     }
 
     [Fact]
