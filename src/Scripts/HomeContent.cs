@@ -369,7 +369,10 @@ public class HomeContent : MonoBehaviour
                 if (timeLeft <= TimeSpan.Zero)
                 {
                     if (!DateTime.TryParse(DataSaveManager.playerSaveData.m_dateTimebonusLife, out DateTime storedTime))
-                        DataSaveManager.playerSaveData.m_dateTimebonusLife = (storedTime = DateTime.Now).ToString();
+                    {
+                        storedTime = DateTime.Now;
+                        DataSaveManager.playerSaveData.m_dateTimebonusLife = storedTime.ToString();
+                    }
                     TimeSpan elapsedTime = DateTime.Now - storedTime;
 
                     float timeRefillLife = 30 * 60;
