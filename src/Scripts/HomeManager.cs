@@ -140,7 +140,7 @@ public class HomeManager : Singleton<HomeManager>
 
         isAnimChanging = true;
 
-        int id = 1;
+        int direction = 1;
 
         GameObject GO_Selected = listContent[indexSelected];
         GameObject GO_Next = listContent[index];
@@ -151,19 +151,19 @@ public class HomeManager : Singleton<HomeManager>
 
         if (indexSelected < index)
         {
-            id = -1;
+            direction = -1;
         }
         else
         {
-            id = 1;
+            direction = 1;
         }
 
-        rectSelected.DOAnchorPosX(rectSelected.anchoredPosition.x + width_Selected * id, 0.2f).SetEase(Ease.OutCubic).OnComplete(()=> {
+        rectSelected.DOAnchorPosX(rectSelected.anchoredPosition.x + width_Selected * direction, 0.2f).SetEase(Ease.OutCubic).OnComplete(()=> {
             isAnimChanging = false;
             GO_Selected.SetActive(false);
         });
 
-        rectNext.anchoredPosition = new Vector2(width_Selected * id * -1, 0);
+        rectNext.anchoredPosition = new Vector2(width_Selected * direction * -1, 0);
         GO_Next.SetActive(true);
         rectNext.DOAnchorPosX(0, 0.2f).SetEase(Ease.OutCubic);
     }

@@ -129,7 +129,7 @@ public class HoleControllerOn : NetworkBehaviour
     {
         if (args.ConnectionState == LocalConnectionState.Stopped)
         {
-            DisConnect();
+            OnDisconnected();
         }
     }
 
@@ -144,7 +144,7 @@ public class HoleControllerOn : NetworkBehaviour
         waitSceneLoad = StartCoroutine(WaitToGameSceneLoad());
     }
 
-    private void DisConnect()
+    private void OnDisconnected()
     {
         if (uiRender)
         {
@@ -239,8 +239,8 @@ public class HoleControllerOn : NetworkBehaviour
         {
             uiRender.ShowGameStartNotification();
         }
-        Scene gamePlayOnline = SceneManager.GetSceneByName("OnlineMode");
-        if (!(gamePlayOnline.IsValid() && gamePlayOnline.isLoaded))
+        Scene onlineModeScene = SceneManager.GetSceneByName("OnlineMode");
+        if (!(onlineModeScene.IsValid() && onlineModeScene.isLoaded))
         {
             return;
         }
@@ -308,7 +308,7 @@ public class HoleControllerOn : NetworkBehaviour
         {
             float radius = 2f * m_scale;
             float suckPower = 12f;
-            float amountMinToStopSuch = 1f;
+            float minDistanceToStopSuck = 1f;
 
             if (TimeUntilReset(dateTimeStart_Magnet, 8f) > TimeSpan.Zero)
             {
@@ -330,7 +330,7 @@ public class HoleControllerOn : NetworkBehaviour
                         continue;
                     }
 
-                    if (Vector3.Distance(itemTransform.position, tf_Hole.position) <= amountMinToStopSuch)
+                    if (Vector3.Distance(itemTransform.position, tf_Hole.position) <= minDistanceToStopSuck)
                     {
                         continue;
                     }
@@ -544,11 +544,11 @@ public class HoleControllerOn : NetworkBehaviour
     private void ServerBooster_FreezeTimeRpc()
     {
         // Broadcast the effect to all clients
-        ObserverBooster_FreeTime();
+        ObserverBooster_FreezeTime();
     }
 
     [ObserversRpc]
-    private void ObserverBooster_FreeTime()
+    private void ObserverBooster_FreezeTime()
     {
         // Client-side logic to apply the effect
         foreach (Image item in BoosterInGameCTL.Instance.listImgFreeze)
@@ -566,11 +566,11 @@ public class HoleControllerOn : NetworkBehaviour
     private void ServerStopBooster_FreezeTimeRpc()
     {
         // Broadcast the effect to all clients
-        ObserverStopBooster_FreeTime();
+        ObserverStopBooster_FreezeTime();
     }
 
     [ObserversRpc]
-    private void ObserverStopBooster_FreeTime()
+    private void ObserverStopBooster_FreezeTime()
     {
         VFX_BoosterFreeze.gameObject.SetActive(false);
         foreach (Image item in BoosterInGameCTL.Instance.listImgFreeze)
@@ -848,13 +848,13 @@ public class HoleControllerOn : NetworkBehaviour
     }
 
     [TargetRpc]
-    private void ClientUpdateExp(NetworkConnection ownerConn, int expBonus)
+    private void ClientUpdateExp(NetworkConnection ownerConn, int currentExp)
     {
         if (!IsOwner || ownerConn != Owner)
         {
             return;
         }
-        m_currentExp = expBonus;
+        m_currentExp = currentExp;
     }
 
     private void OnTriggerEnter(Collider other)

@@ -2,14 +2,14 @@ using UnityEngine;
 
 public class VFX : MonoBehaviour
 {
-    protected ParticleSystem partc;
+    protected ParticleSystem particle;
 
     float time;
     protected virtual void OnEnable()
     {
-        this.partc = this.GetComponent<ParticleSystem>();
-        this.partc.Clear();
-        this.partc.Play();
+        this.particle = this.GetComponent<ParticleSystem>();
+        this.particle.Clear();
+        this.particle.Play();
     }
 
     protected void FixedUpdate()
@@ -19,7 +19,7 @@ public class VFX : MonoBehaviour
 
     protected virtual void OnFixedUpdate()
     {
-        if(!partc.isPlaying)
+        if(!particle.isPlaying)
         {
             EventWhenDoneFX();
             ObjectPoolingManager.Instance.DespawnPool(this.gameObject);

@@ -82,8 +82,8 @@ public class GameControllerOn : NetworkBehaviour
         this.listGrid = listTileMap;
         if (TF_ListTileMap)
         {
-            foreach (var gridTetile in listTileMap)
-                gridTetile.parent = TF_ListTileMap;
+            foreach (var gridTile in listTileMap)
+                gridTile.parent = TF_ListTileMap;
         }
 
         totalItemsSpawned = numOfItemSpawn;
@@ -384,10 +384,10 @@ public class GameControllerOn : NetworkBehaviour
         if (lsHole != null && lsHole.Count == 2)
         {
             // Chọn hố ngẫu nhiên cho mỗi client
-            var randomHole = UnityEngine.Random.Range(0, 2);
-            lsHole[0].transform.position = RoomManager.beginHolePos[randomHole];
+            var firstHoleStartIndex = UnityEngine.Random.Range(0, 2);
+            lsHole[0].transform.position = RoomManager.beginHolePos[firstHoleStartIndex];
             lsHole[0].ClientSetPosAndRestart(lsHole[0].Owner, lsHole[0].transform.position);
-            lsHole[1].transform.position = RoomManager.beginHolePos[randomHole == 0 ? 1 : 0];
+            lsHole[1].transform.position = RoomManager.beginHolePos[firstHoleStartIndex == 0 ? 1 : 0];
             lsHole[1].ClientSetPosAndRestart(lsHole[1].Owner, lsHole[1].transform.position);
        }
         else
@@ -396,9 +396,9 @@ public class GameControllerOn : NetworkBehaviour
         }
 
         SpawnInitialItems(currentScene, roomId);
-        foreach (var lsC in lsHole)
+        foreach (var hole in lsHole)
         {
-            lsC.ClientStartGame(lsC.Owner);
+            hole.ClientStartGame(hole.Owner);
         }
         timeRemaining = TIMEPLAY;
         isTimerRunning = true;
@@ -481,7 +481,7 @@ public class GameControllerOn : NetworkBehaviour
         {
             foreach (var obj in levelData.objects)
             {
-                int id = -1;
+                int index = -1;
                 GameObject prefab = ObjectPoolingManager.Instance.GetPrefabOnByName(obj.name);
                 if (prefab == null)
                 {
@@ -496,7 +496,7 @@ public class GameControllerOn : NetworkBehaviour
                     Spawn(go, null, loadScene);
                     var item = go.GetComponent<ItemControllerOn>();
                     listItem.Add(item);
-                    item.Init(objectTile.scale, objectTile.exp, objectTile.rotation, id, roomID);
+                    item.Init(objectTile.scale, objectTile.exp, objectTile.rotation, index, roomID);
                     networkObjects.Add(go.GetComponent<NetworkObject>());
                 }
             }
@@ -509,10 +509,10 @@ public class GameControllerOn : NetworkBehaviour
 
 
     [Server]
-    private IEnumerator WaitSceneLoad(List<ItemControllerOn> listTf, List<Transform> listGrid, string roomID, int totalItemSpawn, LevelData lvData)
+    private IEnumerator WaitSceneLoad(List<ItemControllerOn> items, List<Transform> listGrid, string roomID, int totalItemSpawn, LevelData lvData)
     {
         yield return new WaitForSeconds(0.5f);
-        SetListItem(listTf, listGrid, totalItemSpawn, lvData);
+        SetListItem(items, listGrid, totalItemSpawn, lvData);
         SetRoomId(roomID);
         SetGameStart(true);
     }

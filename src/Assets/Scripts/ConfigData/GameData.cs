@@ -175,7 +175,7 @@ public class GameData : Singleton<GameData>
     {
         if(DataSaveManager.dailyRewardSaveData.ListToday_QuestTreasure.Count == 0)
         {
-            List<string> listReplay = new List<string>();
+            List<string> usedQuestTypes = new List<string>();
             for (int i = 0; i < 6; i++)
             {
                 int randomIndex = Random.Range(2, cSVQuestDatas.Length);
@@ -191,7 +191,7 @@ public class GameData : Singleton<GameData>
                 {
                     if (DataSaveManager.dailyRewardSaveData.ListToday_QuestTreasure.Count > 0)
                     {
-                        while(listReplay.Contains(cSVQuestDatas[randomIndex].NameTypeQuest))
+                        while(usedQuestTypes.Contains(cSVQuestDatas[randomIndex].NameTypeQuest))
                         {
                             randomIndex = Random.Range(2, cSVQuestDatas.Length);
                         }
@@ -213,7 +213,7 @@ public class GameData : Singleton<GameData>
                 questTreasure.idQuest = randomIndex;
                 questTreasure.isClaim = false;
                 DataSaveManager.dailyRewardSaveData.ListToday_QuestTreasure.Add(questTreasure);
-                listReplay.Add(cSVQuestDatas[randomIndex].NameTypeQuest);
+                usedQuestTypes.Add(cSVQuestDatas[randomIndex].NameTypeQuest);
                 DataSaveManager.SaveDailyRewardData();
             }
 

@@ -7,14 +7,14 @@ public class CoinFly : MonoBehaviour
 
     public float duration;
 
-    public void Move(Transform tfSpawn, RectTransform targetGemBar)
+    public void Move(Transform tfSpawn, RectTransform targetCoinBar)
     {
         transform.SetParent(tfSpawn);
         transform.localScale = Vector3.one;
         transform.rotation = Quaternion.Euler(new Vector3(0, 0f, Random.Range(0, 180)));
         transform.localPosition = new Vector3(Random.Range(-80, 80), Random.Range(-80f, 80f), 0);
 
-        rectTransform.DOMove(targetGemBar.transform.position, duration, false)
+        rectTransform.DOMove(targetCoinBar.transform.position, duration, false)
             .SetEase(Ease.InOutQuad)
             .OnComplete(() =>
             {
@@ -27,7 +27,7 @@ public class CoinFly : MonoBehaviour
     }
 
     // Hàm di chuyển theo cung parabol
-    private void MoveCupParabolic(Transform target, Vector3 startPos, Vector3 endPos, float height, float duration,
+    private void MoveAlongParabola(Transform target, Vector3 startPos, Vector3 endPos, float height, float duration,
         System.Action onComplete)
     {
         float elapsedTime = 0f;

@@ -16,23 +16,23 @@ public class CoinManager : Singleton<CoinManager>
         UpdateUICoin();
     }
 
-    public void SpawnCoin(int a)
+    public void SpawnCoin(int amount)
     {
-        StartCoroutine(SpawnCoinCoroutine(a));
+        StartCoroutine(SpawnCoinCoroutine(amount));
     }
 
-    IEnumerator SpawnCoinCoroutine(int a)
+    IEnumerator SpawnCoinCoroutine(int amount)
     {
-        if (a <= 0)
+        if (amount <= 0)
         {
-            a = 0;
+            amount = 0;
         }
-        else if (a > 10)
+        else if (amount > 10)
         {
-            a = 10;
+            amount = 10;
         }
 
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < amount; i++)
         {
             ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawnCoin.position, Quaternion.identity)
                 .GetComponent<CoinFly>().Move(tfSpawnCoin.GetComponent<Transform>(), tfTargetCoinFly);
@@ -42,24 +42,24 @@ public class CoinManager : Singleton<CoinManager>
     }
 
 
-    public void SpawnCoin(int a, RectTransform tfSpawn, RectTransform tfTarget)
+    public void SpawnCoin(int amount, RectTransform tfSpawn, RectTransform tfTarget)
     {
-        StartCoroutine(SpawnCoinCoroutine(a, tfSpawn, tfTarget));
+        StartCoroutine(SpawnCoinCoroutine(amount, tfSpawn, tfTarget));
     }
 
 
-    IEnumerator SpawnCoinCoroutine(int a, RectTransform tfSpawn, RectTransform tfTarget)
+    IEnumerator SpawnCoinCoroutine(int amount, RectTransform tfSpawn, RectTransform tfTarget)
     {
-        if (a <= 0)
+        if (amount <= 0)
         {
-            a = 0;
+            amount = 0;
         }
-        else if (a > 10)
+        else if (amount > 10)
         {
-            a = 10;
+            amount = 10;
         }
 
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < amount; i++)
         {
             ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawn.position, Quaternion.identity)
                 .GetComponent<CoinFly>().Move(tfSpawn.GetComponent<Transform>(), tfTarget);

@@ -201,17 +201,17 @@ public class ObjectPoolingManager : MonoBehaviour
         return null;
     }
 
-    public GameObject SpawnPooling(string name, Vector3 pos, Quaternion quad)
+    public GameObject SpawnPooling(string name, Vector3 pos, Quaternion rotation)
     {
         if (SimplePool.IsHasPool(name))
         {
-            return SimplePool.Spawn(name, pos, quad);
+            return SimplePool.Spawn(name, pos, rotation);
         }
         GameObject poolingPrefabByName = this.GetPoolingPrefabByName(name);
         if (poolingPrefabByName != null)
         {
             SimplePool.Preload(poolingPrefabByName, 1, name);
-            return this.SpawnPool(name, pos, quad);
+            return this.SpawnPool(name, pos, rotation);
         }
         return null;
     }

@@ -48,7 +48,7 @@ public class PopupProfile : Popup
         idFrame = DataSaveManager.playerSaveData.idChosen_frame;
         tMP_InputField.text = DataSaveManager.playerSaveData.nameUser;
         UpdateUI();
-        SelectAvatar(true);
+        SelectTab(true);
     }
     public void Close()
     {
@@ -80,27 +80,27 @@ public class PopupProfile : Popup
     {
         Singleton<SoundManager>.Instance.PlaySoundOneShotButton(SoundType.UI_Tap);
         Singleton<VibrationManager>.Instance.LightVibration();
-        SelectAvatar(true);
+        SelectTab(true);
     }
     public void ClickBtnFrame()
     {
         Singleton<SoundManager>.Instance.PlaySoundOneShotButton(SoundType.UI_Tap);
         Singleton<VibrationManager>.Instance.LightVibration();
-        SelectAvatar(false);
+        SelectTab(false);
     }
-    private void SelectAvatar(bool isActive)
+    private void SelectTab(bool isAvatarTab)
     {
-        btnAvatar.interactable = !isActive;
-        btnFrame.interactable = isActive;
-        imgButtonAvatar.sprite = isActive ? sprSelected : sprUnSelect;
-        imgButtonFrame.sprite = !isActive ? sprSelected : sprUnSelect;
+        btnAvatar.interactable = !isAvatarTab;
+        btnFrame.interactable = isAvatarTab;
+        imgButtonAvatar.sprite = isAvatarTab ? sprSelected : sprUnSelect;
+        imgButtonFrame.sprite = !isAvatarTab ? sprSelected : sprUnSelect;
         foreach (ItemSelectAvatar item in itemSelectAvatars)
         {
-            item.gameObject.SetActive(isActive);
+            item.gameObject.SetActive(isAvatarTab);
         }
         foreach (ItemSelectFrame item in itemSelectFrames)
         {
-            item.gameObject.SetActive(!isActive);
+            item.gameObject.SetActive(!isAvatarTab);
         }
     }
     public void OpenPopupBuy(Sprite sprAvatar, int pr, string id)

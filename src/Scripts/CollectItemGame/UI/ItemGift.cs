@@ -45,9 +45,9 @@ public class ItemGift : MonoBehaviour
         txtAmount.text = "x" + m_amount;
     }
 
-    public void ClaimItem(int m_typeClaim)
+    public void ClaimItem(int multiplier)
     {
-        m_amount *= m_typeClaim;
+        m_amount *= multiplier;
         switch (m_id)
         {
             case 0:

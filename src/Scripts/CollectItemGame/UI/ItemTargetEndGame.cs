@@ -10,11 +10,11 @@ public class ItemTargetEndGame : MonoBehaviour
     [SerializeField] TextMeshProUGUI txtAmount;
 
 
-    public void Init(string id, int m_amount)
+    public void Init(string id, int amount)
     {
         SpriteLoader.LoadSpriteAsync(id, img).Forget();
-        txtAmount.text = m_amount.ToString();
-        if (m_amount <= 0)
+        txtAmount.text = amount.ToString();
+        if (amount <= 0)
         {
             this.txtAmount.gameObject.SetActive(false);
             GO_Tick.SetActive(true);

@@ -68,10 +68,10 @@ public class HoleController : MonoBehaviour
         floatingJoystick = GameObject.FindFirstObjectByType<FloatingJoystick>();
         //Init Skin
         int _index = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
-        var x = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[_index].URL_Prefab), transform).gameObject;
-        x.transform.SetParent(TF_Skin);
-        x.transform.localPosition = Vector3.zero;
-        x.transform.localScale = Vector3.one;
+        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[_index].URL_Prefab), transform).gameObject;
+        skin.transform.SetParent(TF_Skin);
+        skin.transform.localPosition = Vector3.zero;
+        skin.transform.localScale = Vector3.one;
 
         if (isBot)
         {
@@ -352,8 +352,8 @@ public class HoleController : MonoBehaviour
                         cost += 10; // Cộng điểm phạt cho target này
                     }
 
-                    int surroundingBots = list.Count(i => Vector3.Distance(i.position, item.position) < 5f);
-                    cost -= surroundingBots * 2;
+                    int surroundingItems = list.Count(i => Vector3.Distance(i.position, item.position) < 5f);
+                    cost -= surroundingItems * 2;
 
                     if (cost < minCost)
                     {

@@ -19,7 +19,7 @@ public class Room
         RoomId = id;
         GameController = ctl;
     }
-    public void SetGameManager(GameControllerOn ctl)
+    public void SetGameController(GameControllerOn ctl)
     {
         GameController = ctl;
     }

@@ -167,7 +167,7 @@ public class RoomManager : MonoBehaviour
             Debug.LogError($"No GameControllerOn in {SCENE_ONLINE} for room '{room.RoomId}'");
             yield break;
         }
-        room.SetGameManager(gameController);
+        room.SetGameController(gameController);
 
         for (int i = 0; i < room.Players.Count; i++)
         {

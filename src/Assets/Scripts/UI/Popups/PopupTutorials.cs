@@ -6,17 +6,17 @@ public class PopupTutorials : Popup
     [SerializeField] private List<GameObject> GO_Tutorials;
 
     private int stepTut;
-    public void Open(int i)
+    public void Open(int step)
     {
         Singleton<GameController>.Instance.isPlaying = false;
         Singleton<GameController>.Instance.isCountingTime = false;
         this.gameObject.SetActive(true);
-        stepTut = i;
+        stepTut = step;
         foreach (GameObject g in GO_Tutorials)
         {
             g.SetActive(false);
         }
-        GO_Tutorials[i].SetActive(true);
+        GO_Tutorials[step].SetActive(true);
     }
 
     public void Click()
