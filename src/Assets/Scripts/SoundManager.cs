@@ -46,9 +46,7 @@ public class SoundManager : Singleton<SoundManager>
     {
         if (DataSaveManager.configSetting.isOnMusic)
         {
-            var res = GetAudioClip(soundType);
-
-            musicSource.clip = res;
+            musicSource.clip = GetAudioClip(soundType);
             musicSource.Play();
         }
     }

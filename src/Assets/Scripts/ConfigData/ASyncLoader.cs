@@ -27,8 +27,7 @@ public class ASyncLoader : Singleton<ASyncLoader>
         AsyncOperation loadOperation = SceneManager.LoadSceneAsync(levelToLoad);
         while (!loadOperation.isDone)
         {
-            float progessValue = Mathf.Clamp01(loadOperation.progress / .9f);
-            loadingSlider.value = progessValue;
+            loadingSlider.value = Mathf.Clamp01(loadOperation.progress / .9f);
             yield return null;
         }
     }

@@ -28,8 +28,7 @@ public class LoadingGame : MonoBehaviour
             while (_progress < 0.9f) 
             {
                 _progress += 0.01f;
-                float hp = _progress* 100;
-                sliderProgress.value = hp;
+                sliderProgress.value = _progress* 100;
                 yield return new WaitForSeconds(0.015f);
             }
             while (!scenesLoading[i].isDone)

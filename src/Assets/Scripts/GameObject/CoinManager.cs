@@ -35,7 +35,7 @@ public class CoinManager : Singleton<CoinManager>
         for (int i = 0; i < amount; i++)
         {
             ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawnCoin.position, Quaternion.identity)
-                .GetComponent<CoinFly>().Move(tfSpawnCoin.GetComponent<Transform>(), tfTargetCoinFly);
+                .GetComponent<CoinFly>().Move(tfSpawnCoin, tfTargetCoinFly);
 
             yield return new WaitForSeconds(.05f);
         }
@@ -62,7 +62,7 @@ public class CoinManager : Singleton<CoinManager>
         for (int i = 0; i < amount; i++)
         {
             ObjectPoolingManager.Instance.SpawnPooling(prefabCoin.name, tfSpawn.position, Quaternion.identity)
-                .GetComponent<CoinFly>().Move(tfSpawn.GetComponent<Transform>(), tfTarget);
+                .GetComponent<CoinFly>().Move(tfSpawn, tfTarget);
 
             yield return new WaitForSeconds(.05f);
         }
@@ -71,7 +71,7 @@ public class CoinManager : Singleton<CoinManager>
 
     public void ActiveCoinBar(bool active)
     {
-        GO_CoinBar.gameObject.SetActive(active);
+        GO_CoinBar.SetActive(active);
     }
 
     public void UpdateUICoin()

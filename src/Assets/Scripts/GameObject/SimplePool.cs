@@ -30,7 +30,7 @@ public static class SimplePool
             GameObject gameObject;
             if (this.inactive.Count == 0)
             {
-                gameObject = (GameObject)UnityEngine.Object.Instantiate(this.prefab, pos, rot);
+                gameObject = UnityEngine.Object.Instantiate(this.prefab, pos, rot);
                 gameObject.name = this.prefab.name + " (" + this.nextId++ + ")";
                 gameObject.AddComponent<PoolMember>().myPool = this;
             }
@@ -53,7 +53,7 @@ public static class SimplePool
             GameObject gameObject;
             if (this.inactive.Count == 0)
             {
-                gameObject = (GameObject)UnityEngine.Object.Instantiate(this.prefab);
+                gameObject = UnityEngine.Object.Instantiate(this.prefab);
                 gameObject.name = this.prefab.name + " (" + this.nextId++ + ")";
                 gameObject.AddComponent<PoolMember>().myPool = this;
             }

@@ -23,8 +23,8 @@ public class PopupStartLevel : Popup
         imgPopup.sprite = sprsPopup[Singleton<GameData>.Instance.cSVLevelData[Singleton<GameData>.Instance.m_currentLevel].Difficulty];
         imgButton.sprite = sprsButton[Singleton<GameData>.Instance.cSVLevelData[Singleton<GameData>.Instance.m_currentLevel].Difficulty];
         txtLevel.text = "Level " + (DataSaveManager.playerSaveData.m_level + 1).ToString();
-        txtAmountAddTime.text = DataSaveManager.playerSaveData.m_addtime.ToString() ?? "";
-        txtAmountFlash.text = DataSaveManager.playerSaveData.m_flash.ToString() ?? "";
+        txtAmountAddTime.text = DataSaveManager.playerSaveData.m_addtime.ToString();
+        txtAmountFlash.text = DataSaveManager.playerSaveData.m_flash.ToString();
         if (DataSaveManager.playerSaveData.m_addtime > 0) btnSelectAddTime.interactable = true; else btnSelectAddTime.interactable = false;
         if (DataSaveManager.playerSaveData.m_flash > 0) btnSelectFlash.interactable = true; else btnSelectFlash.interactable = false;
     }

@@ -15,7 +15,7 @@ public class ItemTarget : MonoBehaviour
     Tween tween;
     public void Init(string id)
     {
-        GO_Tick.gameObject.SetActive(false);
+        GO_Tick.SetActive(false);
         txtAmount.gameObject.SetActive(true);
         m_ID = id;
         SpriteLoader.LoadSpriteAsync(id, img).Forget();
@@ -43,7 +43,7 @@ public class ItemTarget : MonoBehaviour
         if (listTF_Item.Count == 0)   //Done task
         {
             this.txtAmount.gameObject.SetActive(false);
-            GO_Tick.gameObject.SetActive(true);
+            GO_Tick.SetActive(true);
             switch (Random.Range(0, 4))
             {
                 case 0:

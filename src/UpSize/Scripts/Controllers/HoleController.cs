@@ -68,7 +68,7 @@ public class HoleController : MonoBehaviour
         floatingJoystick = GameObject.FindFirstObjectByType<FloatingJoystick>();
         //Init Skin
         int _index = Array.FindIndex(Singleton<GameData>.Instance.cSVSkinHoles, x => x.ID == DataSaveManager.playerSaveData.idChosen_skinhole);
-        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[_index].URL_Prefab), transform).gameObject;
+        var skin = Instantiate(Resources.Load<GameObject>(Singleton<GameData>.Instance.cSVSkinHoles[_index].URL_Prefab), transform);
         skin.transform.SetParent(TF_Skin);
         skin.transform.localPosition = Vector3.zero;
         skin.transform.localScale = Vector3.one;
@@ -636,7 +636,7 @@ public class HoleController : MonoBehaviour
     public void ReturnTimeBooster(float time)
     {
         if (isFreeze)
-            dateTimeStart_Freeze = dateTimeStart_Freeze.AddSeconds((double)time);
+            dateTimeStart_Freeze = dateTimeStart_Freeze.AddSeconds(time);
 
         if (isIndicator)
             dateTimeStart_Indicator = dateTimeStart_Indicator.AddSeconds(time);

@@ -11,7 +11,6 @@ public class GardenContent : MonoBehaviour
     public List<ItemGarden> itemGardens = new List<ItemGarden>();
     void Start()
     {
-        var listCSVItemGardens = Singleton<GameData>.Instance.cSVItemGardens;
         foreach (var _CSVItemGarden in Singleton<GameData>.Instance.cSVItemGardens)
         {
             if (DataSaveManager.playerSaveData.listItemGardenData.FindIndex(x => x.id == _CSVItemGarden.ID) == -1)

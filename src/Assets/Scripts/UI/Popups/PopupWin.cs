@@ -56,7 +56,7 @@ public class PopupWin : Popup
 
     private int GetStarClaim(int currentScore, int maxScore)
     {
-        float value = ((float)currentScore / (float)maxScore) * 100;
+        float value = ((float)currentScore / maxScore) * 100;
         int amount = 1;
 
         if (value >= 85 || Singleton<GameData>.Instance.cSVLevelData[Singleton<GameData>.Instance.m_currentLevel - 1].Difficulty == 3)
@@ -95,10 +95,10 @@ public class PopupWin : Popup
 
         DOVirtual.DelayedCall(0.5f, () =>
            {
-               GO_ButtonContinue.gameObject.SetActive(true);
+               GO_ButtonContinue.SetActive(true);
                if (DataSaveManager.playerSaveData.m_level > 1)
                {
-                   GO_ButtonX2.gameObject.SetActive(true);
+                   GO_ButtonX2.SetActive(true);
                }
            });
     }

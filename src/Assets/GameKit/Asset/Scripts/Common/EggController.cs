@@ -39,8 +39,7 @@ public class EggController : ItemController
         Vector3 direction = (newPosition - lastPosition).normalized;
         if (direction != Vector3.zero)
         {
-            Quaternion targetRotation = Quaternion.LookRotation(direction, Vector3.up);
-            transform.rotation = targetRotation;
+            transform.rotation = Quaternion.LookRotation(direction, Vector3.up);
         }
         lastPosition = newPosition;
     }
