@@ -86,7 +86,7 @@ public class HoleControllerOn : NetworkBehaviour
 
         yield return new WaitUntil(() =>
         {
-            var scene = SceneManager.GetSceneByName("GamePlay_Online");
+            var scene = SceneManager.GetSceneByName(RoomManager.SCENE_ONLINE);
             return scene.IsValid() && scene.isLoaded;
         });
 

@@ -14,7 +14,7 @@ public static class DataSaveManager
             if (_playerSaveData == null)
             {
                 PlayerSaveData item = new PlayerSaveData();
-                _playerSaveData = ES3.Load<PlayerSaveData>("PlayerSaveData", item);
+                _playerSaveData = ES3.Load<PlayerSaveData>(DataPlayerConstants.PlayerSaveData, item);
                 return _playerSaveData;
             }
             else
@@ -31,7 +31,7 @@ public static class DataSaveManager
             if (_configSetting == null)
             {
                 ConfigSetting item = new ConfigSetting();
-                _configSetting = ES3.Load<ConfigSetting>("ConfigSetting", item);
+                _configSetting = ES3.Load<ConfigSetting>(DataPlayerConstants.ConfigSetting, item);
                 return _configSetting;
             }
             else
@@ -48,7 +48,7 @@ public static class DataSaveManager
             if (_shopSaveData == null)
             {
                 ShopSaveData item = new ShopSaveData();
-                _shopSaveData = ES3.Load<ShopSaveData>("ShopSaveData", item);
+                _shopSaveData = ES3.Load<ShopSaveData>(DataPlayerConstants.ShopSaveData, item);
                 return _shopSaveData;
             }
             else
@@ -64,7 +64,7 @@ public static class DataSaveManager
             if (_dailyRewardSaveData == null)
             {
                 DailyRewardSaveData item = new DailyRewardSaveData();
-                _dailyRewardSaveData = ES3.Load<DailyRewardSaveData>("DailyRewardSaveData", item);
+                _dailyRewardSaveData = ES3.Load<DailyRewardSaveData>(DataPlayerConstants.DailyRewardSaveData, item);
                 return _dailyRewardSaveData;
             }
             else
@@ -75,19 +75,19 @@ public static class DataSaveManager
     }
     public static void SavePlayerData()
     {
-        ES3.Save("PlayerSaveData", _playerSaveData);
+        ES3.Save(DataPlayerConstants.PlayerSaveData, _playerSaveData);
     }
     public static void SaveConfigSetting()
     {
-        ES3.Save("ConfigSetting", _configSetting);
+        ES3.Save(DataPlayerConstants.ConfigSetting, _configSetting);
     }
     public static void SaveShopData()
     {
-        ES3.Save("ShopSaveData", _shopSaveData);
+        ES3.Save(DataPlayerConstants.ShopSaveData, _shopSaveData);
     }
     public static void SaveDailyRewardData()
     {
-        ES3.Save("DailyRewardSaveData", _dailyRewardSaveData);
+        ES3.Save(DataPlayerConstants.DailyRewardSaveData, _dailyRewardSaveData);
     }
 }
 public class PlayerSaveData

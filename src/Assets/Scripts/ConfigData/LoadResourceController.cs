@@ -1,3 +1,4 @@
+using Controller.LoadData;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -12,7 +13,7 @@ public partial class LoadResourceController : Singleton<LoadResourceController>
 
     public AudioClip LoadAudioClip(SoundType soundType)
     {
-        return Load<AudioClip>("Sounds/", soundType.ToString());
+        return Load<AudioClip>(ResourcesFolderPath.SoundFolder, soundType.ToString());
     }
 
     #region Cache

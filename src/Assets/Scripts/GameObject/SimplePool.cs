@@ -109,7 +109,7 @@ public static class SimplePool
 
     private static Dictionary<string, SimplePool.Pool> pools = new Dictionary<string, SimplePool.Pool>();
 
-    private static void Init(GameObject prefab = null, int qty = 3, string name = "")
+    private static void Init(GameObject prefab = null, int qty = DEFAULT_POOL_SIZE, string name = "")
     {
         if (SimplePool.pools == null)
         {

@@ -60,8 +60,7 @@ public class PlayerNetwork : NetworkBehaviour
         }
         if (isInRoom)
         {
-            SceneUnloadData sceneUnloadData = new SceneUnloadData("GamePlay_Online");
-            SceneManager.UnloadConnectionScenes(base.Owner, sceneUnloadData);
+            SceneManager.UnloadConnectionScenes(base.Owner, new SceneUnloadData(RoomManager.SCENE_ONLINE));
             TargetReloadUILobby(base.Owner);
         }
     }
