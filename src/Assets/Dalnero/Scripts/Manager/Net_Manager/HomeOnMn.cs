@@ -21,8 +21,8 @@ public class HomeOnMn : MonoBehaviour
     [SerializeField] private TextMeshProUGUI notify;
 
     [SerializeField] private GameObject roomPanel;
-    [SerializeField] private TMP_InputField ipAddressInputField; // Thêm trường nhập IP
-    [SerializeField] private TMP_InputField portInputField; // Thêm trường nhập Port
+    [SerializeField] private TMP_InputField ipAddressInputField;
+    [SerializeField] private TMP_InputField portInputField;
     [SerializeField] private Button createRoomBtn;
     [SerializeField] private Button leaveRoomBtn;
     [SerializeField] private Button joinRoomBtn;
