@@ -62,6 +62,7 @@ public static class Scenes
             Nest(c, "sliderStun", "txttimeStun");
             ((Component)Wire.Get(c, "sliderStun")).gameObject.SetActive(false);
         };
+        Wire.Hooks[typeof(ItemGarden)] = c => ((GameObject)Wire.Get(c, "GO_ClaimCoin")).SetActive(false);
         Wire.Hooks[typeof(LoadingGame)] = c => { Nest(c, "GO_LoadingGame", "sliderProgress"); ((Slider)Wire.Get(c, "sliderProgress")).maxValue = 100; };
     }
 

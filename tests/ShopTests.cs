@@ -86,6 +86,12 @@ public class ShopTests : GameTest
         Run("tap ItemGarden.ClaimCoin", "wait 1");
         Assert.Equal(70, ES3.Load<PlayerSaveData>("PlayerSaveData", null).m_coin);
         Assert.Contains("CoinBar/txtCoin = 70", Screen);
+        Assert.False(Shown(GameHost.Find<ItemGarden>(), "GO_ClaimCoin"));
+        Assert.Contains("txtTimeToClaim = 23:59:", Screen);
+        GameHost.Setup(DataDir);
+        Run("wait 5", "tap HomeManager.SelectTab_Achievement", "wait 1");
+        Assert.False(Shown(GameHost.Find<ItemGarden>(), "GO_ClaimCoin"));
+        Assert.Contains("txtTimeToClaim = 23:59:", Screen);
     }
 
     [Theory]

@@ -35,6 +35,11 @@ public class GardenContent : MonoBehaviour
     {
         Singleton<FirebaseEventManager>.Instance.Firebase_LogMenuClick("Menu_Garden");
     }
+    void FixedUpdate()
+    {
+        foreach (var item in itemGardens)
+            item.UpdateTimetoClaim();
+    }
 
 
 
