@@ -138,6 +138,8 @@ public class LevelTests : GameTest
     {
         PlayBot(BotDifficulty.Easy, 6);
         Feed(Game.holeController, "Banana", "Banana", "Banana");
+        // away from what it already touches (eaten only on entering it) and out of the player's magnet
+        Game.botController.transform.position = Game.holeController.transform.position + Vector3.right * 6;
         Run("wait 0.1");
         Feed(Game.botController, GameHost.Active(typeof(ItemController)).Select(i => ((ItemController)i).m_id).ToArray());
         Run("wait 0.5");
